@@ -1,0 +1,15 @@
+using Microsoft.AspNetCore.Components;
+using Pelvevan.Blazor.Components.Base;
+
+namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo;
+
+public partial class DebugTextDataInfoViewerComponent : PelvevanSolutionComponentBase
+{
+    /// <summary>
+    /// Opened by clicking the truncated preview; reset when the dialog closes.
+    /// </summary>
+    private bool showDialog;
+
+    [Parameter]
+    public string TextData { get; set; }
+}

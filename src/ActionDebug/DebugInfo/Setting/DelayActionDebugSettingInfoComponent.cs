@@ -1,0 +1,36 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Pelvevan.Models.Actions;
+
+namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo.Setting;
+
+/// <summary>
+/// Shows the delay as minutes and seconds.
+/// </summary>
+public class DelayActionDebugSettingInfoComponent : PelvevanSolutionComponentBase
+{
+    [Parameter] public DelayAction DelayAction { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "d-flex align-items-center");
+        builder.AddMarkupContent(2, "<div><b>Delay Time :</b></div>\n\n    ");
+        builder.OpenElement(3, "div");
+        builder.AddAttribute(4, "class", "ms-3");
+        builder.AddAttribute(5, "style", "font-style:italic;");
+        builder.AddContent(6, ConvertTimeSpan());
+        builder.CloseElement();
+        builder.CloseElement();
+    }
+
+    /// <summary>
+    /// The "mm" format covers only the minutes part, so hours are dropped. For example, 3725
+    /// seconds shows as "02:05", not "62:05".
+    /// </summary>
+    private string ConvertTimeSpan()
+    {
+        return TimeSpan.FromSeconds(DelayAction.Seconds).ToString(@"mm\:ss");
+    }
+
+}

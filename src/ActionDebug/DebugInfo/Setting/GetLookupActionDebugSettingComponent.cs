@@ -1,0 +1,33 @@
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Pelvevan.Models.Actions;
+
+namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo.Setting;
+
+/// <summary>
+/// Lookup panel. It uses the same layout as the entity list panel: the suppress flags, then the
+/// target name if it is set.
+/// </summary>
+public class GetLookupActionDebugSettingComponent : PelvevanSolutionComponentBase
+{
+    [Parameter] public GetLookupAction GetLookupAction { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.OpenComponent<EntityBaseDebugSecurityComponent>(0);
+        builder.AddComponentParameter(1, "EntityAction", (IEntityAction)GetLookupAction);
+        builder.CloseComponent();
+
+        if (!string.IsNullOrEmpty(GetLookupAction.TargetName))
+        {
+            builder.OpenElement(2, "div");
+            builder.AddAttribute(3, "class", "row-item");
+            builder.AddMarkupContent(4, "<div class=\"name\">\n            Target BusinessEntity\n        </div>\n        ");
+            builder.OpenElement(5, "div");
+            builder.AddAttribute(6, "class", "value");
+            builder.AddContent(7, GetLookupAction.TargetName);
+            builder.CloseElement();
+            builder.CloseElement();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Pelvevan.Blazor.Core.Components;
+
+namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions.IncomingVariableSource
+{
+    /// <summary>
+    /// Represents an IncomingSwitchSettingsComponent in the Pelvevan.Blazor.Editor.Components.Actions.IncomingVariableSource namespace.
+    /// </summary>
+    public partial class IncomingSwitchSettingsComponent : PelvevanSolutionComponentBase
+    {
+    }
+}
