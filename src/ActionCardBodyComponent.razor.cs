@@ -9,7 +9,6 @@ using Pelvevan.Blazor.Editor.Components.Actions.ActionDebug;
 using Pelvevan.Blazor.Editor.Components.Actions.Variables;
 using Pelvevan.Core;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Extensions;
 using Syncfusion.Blazor.Popups;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Pelvevan.Application.ProcedureFinder;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions
 {

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Pelvevan.Blazor.Editor.Components.Actions.ActionServices;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Tools;
 using Pelvevan.Models.ViewModels;
 using Pelvevan.Services;
 using Syncfusion.Blazor.Buttons;

@@ -3,14 +3,11 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using Pelvevan.Blazor.Editor.Components.General.BusinessEntity;
 using Pelvevan.Blazor.Editor.Data;
 using Pelvevan.Blazor.Editor.Services;
-using Pelvevan.Core.BusinessEntities.BuildItems;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.EditModel.BusinessEntity;
 using Pelvevan.Services.EditorServices;
-using Syncfusion.Blazor.Diagram;
 using IAction = Pelvevan.Models.Actions.IAction;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions

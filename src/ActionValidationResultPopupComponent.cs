@@ -4,8 +4,6 @@ using System.Linq;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
-using Pelvevan.Blazor.Editor.Components.Shared;
-using Pelvevan.Blazor.Editor.Controls;
 using Pelvevan.Blazor.Editor.Data;
 using Pelvevan.Core;
 using Pelvevan.Models.Actions;

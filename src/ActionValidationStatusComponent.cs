@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Pelvevan.Blazor.Editor.Controls;
 using Pelvevan.Blazor.Editor.Data;
 using Pelvevan.Core;
 using Pelvevan.Models.Actions;

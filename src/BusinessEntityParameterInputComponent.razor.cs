@@ -7,7 +7,6 @@ using Pelvevan.Models.Actions;
 using Pelvevan.Models.EditModel;
 using Pelvevan.Models.EditModel.BusinessEntity;
 using Pelvevan.Models.PelvevanModels;
-using Pelvevan.Services.ModelLayer;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions;
 
@@ -41,13 +40,13 @@ public partial class BusinessEntityParameterInputComponent : PelvevanSolutionCom
 
         properties = new List<Pelvevan.Models.EditModel.Property>();
         
-        foreach (var baseEntity in BSE.BaseEntity)
+        foreach (var baseEntity in BSE.BaseEntities)
         {
             // Only entities in "Create" mode offer selectable properties; the properties of every
             // other entity go to the exclude list.
             if (baseEntity.AddNewMode == "Create")
             {
-                foreach (var p in baseEntity.Property)
+                foreach (var p in baseEntity.Properties.Property)
                 {
                     var property = BSE.GetBaseProperty(baseEntity.Name, p.BaseEntityPropertyName);
                     if (property is not null)
@@ -56,7 +55,7 @@ public partial class BusinessEntityParameterInputComponent : PelvevanSolutionCom
             }
             else
             {
-                var properties = baseEntity.Property.Select(x => x.BaseEntityPropertyName);
+                var properties = baseEntity.Properties.Property.Select(x => x.BaseEntityPropertyName);
                 unAvailableProperties.AddRange(properties);
             }
         }

@@ -38,9 +38,8 @@ namespace Pelvevan.Blazor.Editor.Components.Actions
 
         protected override void OnParametersSet()
         {
-            // The folder is the profile path plus "\Downloads", joined with a backslash, so it
-            // matches the Windows layout of the machine running this code.
-            downloadPath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "\\Downloads";
+            // The folder is the profile path plus "Downloads".
+            downloadPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
         }
 
         private List<IAction> importedActionList;
@@ -87,9 +86,8 @@ namespace Pelvevan.Blazor.Editor.Components.Actions
         }
 
         /// <summary>
-        /// JsonFiles keeps growing across selected files and is converted again after each one, so
-        /// actions from earlier files are added to importedActionList more than once;
-        /// FillAllActionModel removes those repeats by id.
+        /// JsonFiles gathers the JSON of every selected file and is converted once after the loop;
+        /// FillAllActionModel drops actions whose id repeats.
         /// </summary>
         private void PreImport()
         {
@@ -99,11 +97,11 @@ namespace Pelvevan.Blazor.Editor.Components.Actions
             {
                 if (file.IsSelected)
                 {
-                    JsonFiles.AddRange(actionService.ExtractJsonFiles(downloadPath + "\\" + file.FileName));
-                    importedActionList.AddRange(actionService.ConvertJsonFilesToAction(JsonFiles));
-                    FillAllActionModel();
+                    JsonFiles.AddRange(actionService.ExtractJsonFiles(Path.Combine(downloadPath, file.FileName)));
                 }
             }
+            importedActionList.AddRange(actionService.ConvertJsonFilesToAction(JsonFiles));
+            FillAllActionModel();
             // With no file selected the action list is empty and page two shows only its buttons.
             dialogPage = 2;
 

@@ -182,7 +182,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions
         {
             // The validation model is the action if one is given, otherwise the source entity,
             // otherwise a private IfAction so the EditContext never gets a null model.
-            var target = (object)Action ?? SBE ?? fallbackModel;
+            var target = (object)Action ?? (object)SBE ?? fallbackModel;
             // The context is kept while the model is the same instance, so messages survive
             // re-renders; a new model swaps in a fresh context and store.
             if (editContext != null && editContext.Model == target)

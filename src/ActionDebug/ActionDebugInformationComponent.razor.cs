@@ -26,16 +26,16 @@ public partial class ActionDebugInformationComponent : PelvevanSolutionComponent
                 break;
             // Stop is the only footer button the markup keeps enabled while no breakpoint is
             // active.
-            case BreakpointResult.Stop:
+            case BreakpointResult.Cancel:
                 await ActionDebugHandler!.StopAction();
                 break;
-            case BreakpointResult.NextStep:
+            case BreakpointResult.ToNextStep:
                 await ActionDebugHandler!.NextStep();
                 break;
             case BreakpointResult.StepInto:
                 await ActionDebugHandler!.StepInto();
                 break;
-            case BreakpointResult.NextAction:
+            case BreakpointResult.MoveToNextAction:
                 await ActionDebugHandler!.NextAction();
                 break;
         }

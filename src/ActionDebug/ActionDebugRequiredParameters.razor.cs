@@ -5,7 +5,6 @@ using Pelvevan.Blazor.Editor.Components.General.PelvevanVariable;
 using Pelvevan.BusinessEntities;
 using Pelvevan.Models;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Extensions;
 using Pelvevan.Services.EditorServices;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,13 +9,8 @@ using Microsoft.JSInterop;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Pelvevan.Blazor.Components.General.InputForm;
-using Pelvevan.Blazor.Core.Models;
 using Pelvevan.Blazor.Editor.Services;
-using Pelvevan.Blazor.Entities.NodeEntities;
-using Pelvevan.Core.Services.Nodes.TreeEngine;
-using Pelvevan.Enums;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Constants;
 using Syncfusion.Blazor.Popups;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug;

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.BusinessEntities;
 using Syncfusion.Blazor.DropDowns;
 using System;
 using System.Collections.Generic;
@@ -34,7 +33,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ConvertorActions
             // the first render.
             if (ConvertorAction.ZipSettings.Files == null)
             {
-                ConvertorAction.ZipSettings.Files = new Models.PelvevanModels.PelvevanParameters();
+                ConvertorAction.ZipSettings.Files = new Pelvevan.Models.PelvevanModels.PelvevanParameters();
             }
 
             // The dropdown lists every name in the SharpCompress ArchiveType enum, which can
@@ -60,23 +59,23 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ConvertorActions
             switch (archive)
             {
                 case "Rar":
-                    archiveDescription = Services.ZipHelper.GetDescription(SharpCompress.Common.ArchiveType.Rar);
+                    archiveDescription = Pelvevan.Services.ZipHelper.GetDescription(SharpCompress.Common.ArchiveType.Rar);
                     break;
 
                 case "Zip":
-                    archiveDescription = Services.ZipHelper.GetDescription(SharpCompress.Common.ArchiveType.Zip);
+                    archiveDescription = Pelvevan.Services.ZipHelper.GetDescription(SharpCompress.Common.ArchiveType.Zip);
                     break;
 
                 case "Tar":
-                    archiveDescription = Services.ZipHelper.GetDescription(SharpCompress.Common.ArchiveType.Tar);
+                    archiveDescription = Pelvevan.Services.ZipHelper.GetDescription(SharpCompress.Common.ArchiveType.Tar);
                     break;
 
                 case "SevenZip":
-                    archiveDescription = Services.ZipHelper.GetDescription(SharpCompress.Common.ArchiveType.SevenZip);
+                    archiveDescription = Pelvevan.Services.ZipHelper.GetDescription(SharpCompress.Common.ArchiveType.SevenZip);
                     break;
 
                 case "GZip":
-                    archiveDescription = Services.ZipHelper.GetDescription(SharpCompress.Common.ArchiveType.GZip);
+                    archiveDescription = Pelvevan.Services.ZipHelper.GetDescription(SharpCompress.Common.ArchiveType.GZip);
                     break;
             }
         }

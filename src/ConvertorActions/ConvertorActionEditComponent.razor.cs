@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using Pelvevan.Blazor.Editor.Components.General;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.BusinessEntities;
 using Pelvevan.Models.PelvevanModels;
 using Pelvevan.Services.EditorServices;
 using Syncfusion.Blazor.DropDowns;

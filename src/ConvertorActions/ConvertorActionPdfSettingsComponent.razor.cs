@@ -3,40 +3,15 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Newtonsoft.Json;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;
 using Pelvevan.Blazor.Editor.Components.General.UiEditor;
-using Pelvevan.Blazor.Editor.Components.ModelEditor;
-using Pelvevan.Blazor.Editor.Components.UiEditor;
-using Pelvevan.Blazor.Editor.Shared.TemplateActionTemps;
-using Pelvevan.Blazor.Parameter;
-using Pelvevan.Blazor.Utilities;
-using Pelvevan.Blazor.Utilities.Suggestions;
-using Pelvevan.Blazor.Utilities.TwoWayDataBinding;
-using Pelvevan.BusinessEntities.Models.Suggestions;
 using Pelvevan.Models;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Actions.ResultQueryModels;
-using Pelvevan.Models.ActionTemplates;
-using Pelvevan.Models.ActionTemplates.FileSetting;
-using Pelvevan.Models.ActionTemplates.Pdf;
-using Pelvevan.Models.Administration;
-using Pelvevan.Models.BusinessObjectModels;
-using Pelvevan.Models.ControlParameters;
-using Pelvevan.Models.Orchestration;
 using Pelvevan.Models.PelvevanModels;
-using Pelvevan.Models.Structure;
 using Pelvevan.Models.Template;
-using Pelvevan.Models.Templates;
-using Pelvevan.Models.User;
-using Pelvevan.Models.ValueTypes;
-using Pelvevan.Services.ActionService;
-using Pelvevan.Services.ActionTemplateServices;
 using Pelvevan.Services.EditorServices;
-using Pelvevan.Utilities;
 using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.DropDowns;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
-using static Pelvevan.Models.Actions.MaterializationAction;
-using static Pelvevan.Utilities.SqlServerReservedWords;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.ConvertorActions;
 
@@ -119,7 +94,7 @@ public class ConvertorActionPdfSettingsComponent : PelvevanSolutionComponentBase
         builder.AddAttribute(12, "style", "width:300px;height:230px;");
         // The four margin boxes form a cross: top, then a middle row holding left, a beige page
         // placeholder and right, then bottom. The middle row is closed right after the right box.
-        RenderMarginBox(builder, 13, "top d-fle justify-content-center flex-column", "Top", ConvertorAction.PdfSettings.MarginTop);
+        RenderMarginBox(builder, 13, "top d-flex justify-content-center flex-column", "Top", ConvertorAction.PdfSettings.MarginTop);
         builder.OpenElement(14, "div");
         builder.AddAttribute(15, "class", "middle d-flex align-items-center w-100 h-100");
         RenderMarginBox(builder, 16, "d-flex flex-column", "Left", ConvertorAction.PdfSettings.MarginLeft);

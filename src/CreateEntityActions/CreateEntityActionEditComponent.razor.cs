@@ -17,7 +17,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.CreateEntityActions
     /// </summary>
     public class CreateEntityActionEditComponent : PelvevanSolutionComponentBase
     {
-        [Parameter] public Models.Actions.CreateEntityAction CreateEntityAction { get; set; }
+        [Parameter] public Pelvevan.Models.Actions.CreateEntityAction CreateEntityAction { get; set; }
 
         [Inject] public IBusinessEntityEditService BusinessEntityEs { get; set; }
         [Inject] private IPelvevanControllerEditService controllerService { get; set; }
@@ -127,7 +127,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.CreateEntityActions
                     // Passing true makes the input component list required parameters separately
                     // from optional ones.
                     builder.AddComponentParameter(55, "IsRequiredSeperate", true);
-                    builder.AddComponentParameter(56, "Action", (Models.Actions.IAction)CreateEntityAction);
+                    builder.AddComponentParameter(56, "Action", (Pelvevan.Models.Actions.IAction)CreateEntityAction);
                     builder.CloseComponent();
                     builder.CloseElement();
                 }

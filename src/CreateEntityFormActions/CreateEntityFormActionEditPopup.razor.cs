@@ -18,7 +18,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.CreateEntityFormActions
     /// </summary>
     public class CreateEntityFormActionEditPopup : PelvevanSolutionComponentBase
     {
-        [Parameter] public Models.Actions.CreateEntityFormAction CreateEntityFormAction { get; set; }
+        [Parameter] public Pelvevan.Models.Actions.CreateEntityFormAction CreateEntityFormAction { get; set; }
 
         [Inject] public IBusinessEntityEditService BusinessEntityEs { get; set; }
         [Inject] private IPelvevanControllerEditService controllerService { get; set; }
@@ -127,7 +127,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.CreateEntityFormActions
                     // Passing false shows required and optional parameters together, unlike the
                     // create-entity editor, which passes true.
                     builder.AddComponentParameter(55, "IsRequiredSeperate", false);
-                    builder.AddComponentParameter(56, "Action", (Models.Actions.IAction)CreateEntityFormAction);
+                    builder.AddComponentParameter(56, "Action", (Pelvevan.Models.Actions.IAction)CreateEntityFormAction);
                     builder.CloseComponent();
                     builder.CloseElement();
                 }

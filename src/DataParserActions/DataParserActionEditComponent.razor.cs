@@ -19,7 +19,6 @@ using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Navigations;
 using System.Linq.Expressions;
 using Syncfusion.Blazor.Popups;
-using Pelvevan.Models.Extensions;
 
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.DataParserActions

@@ -3,13 +3,11 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Pelvevan.Blazor.Editor.Components.Actions.ActionServices;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;
-using Pelvevan.Configuration;
 using Pelvevan.Models;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.EditModel.CopyAction;
 using Pelvevan.Models.PelvevanModels;
 using Pelvevan.Services.EditorServices;
-using static Pelvevan.Configuration.Constants.TemplateVariables;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.DownloadActions
 {

@@ -19,7 +19,7 @@ using Microsoft.AspNetCore.Components.Web;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.ExportActions
 {
-    public class ExportActionEditComponent : DraroMexComponentBase
+    public class ExportActionEditComponent : PelvevanSolutionComponentBase
     {
         [Parameter]
         public ExportAction ExportAction { get; set; }

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pelvevan.Configuration.Runtime.Controller;
 using Microsoft.AspNetCore.Components;
 using Pelvevan.Blazor.Editor.Components.General;
-using Pelvevan.Blazor.Editor.Components.Groups;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.BusinessLogic;
 using Pelvevan.Models.EditModel.BusinessEntity;
-using Pelvevan.Models.Libraries;
 using Pelvevan.Models.PelvevanModels;
 using Pelvevan.Services.EditorServices;
 using Syncfusion.Blazor.Popups;

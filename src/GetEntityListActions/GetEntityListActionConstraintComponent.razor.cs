@@ -1,9 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
-using Pelvevan.Blazor.Editor.Features.Actions;
-using Pelvevan.Blazor.Editor.Models.ActionConfigs;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Constants;
 using Pelvevan.Models.EditModel;
 using Pelvevan.Services.EditorServices;
 using System.Linq.Expressions;

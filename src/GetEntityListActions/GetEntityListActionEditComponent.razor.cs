@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Linq;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
-using Pelvevan.Blazor.Components.Helper;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.EditModel.BusinessEntity;

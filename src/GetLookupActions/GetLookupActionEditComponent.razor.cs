@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Components;
-using Pelvevan.Blazor.Editor.Features.Actions;
 using Pelvevan.Models.Actions;
 using System.Data.Common;
 using Pelvevan.Models;

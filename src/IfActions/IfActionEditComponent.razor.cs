@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Components;
-using Pelvevan.Blazor.Core.Components;
 using Pelvevan.Models.Actions;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.IfActions
@@ -20,13 +19,14 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.IfActions
                 // one condition.
                 if (IfAction.OrConstraint == null || IfAction.OrConstraint.Count == 0)
                 {
-                    IfAction.OrConstraint.Add(new Models.EditModel.CopyAction.ConstraintsEditModel());
+                    IfAction.OrConstraint ??= new();
+                    IfAction.OrConstraint.Add(new Pelvevan.Models.EditModel.CopyAction.ConstraintsEditModel());
 
                 }
             }
         }
 
-        private void HandleDelete(Models.EditModel.CopyAction.ConstraintsEditModel constraint)
+        private void HandleDelete(Pelvevan.Models.EditModel.CopyAction.ConstraintsEditModel constraint)
         {
             // Deleting the last group leaves the list empty until the next parameter update.
             IfAction.OrConstraint.Remove(constraint);

@@ -3,12 +3,9 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Pelvevan.Blazor.Editor.Components.General;
 using Pelvevan.Blazor.Editor.Components.General.PelvevanVariable;
-using Pelvevan.Blazor.Editor.Shared;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Configuration;
 using Pelvevan.Models.PelvevanModels;
 using Syncfusion.Blazor.Buttons;
-using Syncfusion.Blazor.Notifications;
 using Syncfusion.Blazor.Popups;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions;
@@ -149,8 +146,7 @@ public class InputActionEditPopup : PelvevanSolutionComponentBase
             }
             else
             {
-                // Disabled edit button sits in a bare div, not a td, so this row has one cell
-                // fewer than an editable row.
+                builder.OpenElement(161, "td");
                 builder.OpenElement(72, "div");
                 // Tooltip explains why the button is disabled; the message was set by CheckForEdit
                 // for this parameter just above.
@@ -160,6 +156,7 @@ public class InputActionEditPopup : PelvevanSolutionComponentBase
                 builder.AddAttribute(76, "class", "btn btn-sm");
                 builder.AddAttribute(77, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => EditParameter(parameter)));
                 builder.AddMarkupContent(78, "<i class=\"fas fa-pen text-success\"></i>");
+                builder.CloseElement();
                 builder.CloseElement();
                 builder.CloseElement();
             }

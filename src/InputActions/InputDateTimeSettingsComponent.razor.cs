@@ -4,12 +4,7 @@ using Pelvevan.Blazor.Core;
 using Pelvevan.Blazor.Editor.Components.Actions;
 using Pelvevan.Blazor.Editor.Components.General;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;
-using Pelvevan.Blazor.Editor.Layout.IFW;
-using Pelvevan.Blazor.Editor.Shared.Services;
-using Pelvevan.Blazor.System;
-using Pelvevan.Cms.Blazor.System;
 using Pelvevan.Models.PelvevanModels;
-using Pelvevan.Services.Actions;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
 {

@@ -2,12 +2,8 @@ using Microsoft.AspNetCore.Components;
 using Pelvevan.Models.Actions;
 using Pelvevan.Blazor.Core;
 using Pelvevan.Blazor.Editor.Components.Actions;
-using Pelvevan.Blazor.Editor.Components.Function;
 using Pelvevan.Blazor.Editor.Components.General;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;
-using Pelvevan.Blazor.Editor.Layout.IFW;
-using Pelvevan.Blazor.Editor.Shared.Services;
-using Pelvevan.Cms.Blazor.System;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
 {

@@ -113,7 +113,7 @@ public class InputNumericSettingsComponent : PelvevanSolutionComponentBase
             builder.CloseElement();
             builder.CloseElement();
         }
-        else if (InputParameter.InputType == InputActionTypes.Numeric)
+        else if (InputParameter.InputType == InputActionTypes.Integer)
         {
             builder.OpenComponent<SfNumericTextBox<int?>>(22);
             builder.AddComponentParameter(23, "ShowClearButton", true);
@@ -149,7 +149,7 @@ public class InputNumericSettingsComponent : PelvevanSolutionComponentBase
 
         // The default input value is reset to one on every parameter update, typed as int for
         // Numeric and as double otherwise, so it matches the text box type the limit rows use.
-        if (InputParameter.InputType == InputActionTypes.Numeric)
+        if (InputParameter.InputType == InputActionTypes.Integer)
         {
             InputParameter.InputValue = 1;
         }

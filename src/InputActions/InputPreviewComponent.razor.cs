@@ -1,9 +1,5 @@
 using Microsoft.AspNetCore.Components;
-using Pelvevan.Blazor.Core.Models;
-using Pelvevan.Blazor.Editor.Models.Input;
-using Pelvevan.Blazor.Entities.Configuration;
 using Pelvevan.BusinessControllers;
-using Pelvevan.BusinessControllers.Actions;
 using Pelvevan.BusinessEntities;
 using Syncfusion.Blazor;
 using Syncfusion.Blazor.Buttons;
@@ -17,15 +13,10 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.JSInterop;
-using Pelvevan.Configuration;
-using Pelvevan.Blazor.Editor.Dialogs;
-using Pelvevan.BusinessEntities.DataModel;
-using Pelvevan.BusinessControllers.Scheduler;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models;
 using System.Xml.XPath;
 using Pelvevan.Services;
-using Pelvevan.Models.Extensions;
 using RTE = Syncfusion.Blazor.RichTextEditor;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions

@@ -1,23 +1,17 @@
 using Microsoft.AspNetCore.Components;
-using Pelvevan.Blazor.Backend.Application;
 using Pelvevan.Blazor.Editor.Components.General;
 using Pelvevan.Blazor.Editor.Components.General.PelvevanVariable;
 using Pelvevan.Blazor.Editor.Data;
-using Pelvevan.Core.Application;
-using Pelvevan.Core.Framework;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.EditModel;
 using Pelvevan.Models.EditModel.Lookup;
-using Pelvevan.Models.Extensions;
 using Pelvevan.Models.ViewModels;
-using Pelvevan.Services.Action;
 using Pelvevan.Services.EditorServices;
 using Syncfusion.Blazor.DropDowns;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using static Pelvevan.Models.Application.ConfigurationManager;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
 {

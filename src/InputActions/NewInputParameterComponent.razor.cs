@@ -5,12 +5,10 @@ using Newtonsoft.Json.Linq;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;
 using Pelvevan.Blazor.Editor.Components.General.PelvevanVariable;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Extensions;
 using Pelvevan.Models.PelvevanModels;
 using Pelvevan.Models.ViewModels;
 using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.DropDowns;
-using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.Inputs;
 using System;
 using System.Collections.Generic;
@@ -417,15 +415,15 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
             {
                 case "Text":
                 case "MaskedText":
-                case "IconPicker":
+                case "Icon":
                 case "Password":
                 case "RichText":
-                case "Checkbox":
+                case "CheckBox":
                 case "Label":
                 case "Email":
                 case "ColorPicker":
-                case "ColorPickerTextBox":
-                case "IconPickerTextBox":
+                case "ColorText":
+                case "IconText":
                 case "Switch":
 
                     if (IsNewParameter)
@@ -449,8 +447,8 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
                 // switching between RadioButton, Combobox, Dropdown and Tags keeps the source
                 // settings already on the parameter.
                 case "RadioButton":
-                case "Combobox":
-                case "Dropdown":
+                case "ComboBox":
+                case "DropDown":
                 case "Tags":
                     if (IsNewParameter)
                     {
@@ -464,7 +462,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
                     }
                     selectType = selectingInputTypes.source;
                     break;
-                case "File":
+                case "FileUpload":
                     if (IsNewParameter)
                     {
                         InputActionParameter.InputSettings = new FileUploadInputSettings();
@@ -472,7 +470,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
                     }
                     selectType = selectingInputTypes.file;
                     break;
-                case "DateTime":
+                case "Date":
                     if (IsNewParameter)
                     {
                         InputActionParameter.InputSettings = new DateInputSettings();
@@ -557,7 +555,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
                         this.OptionCustomList = customList;
                     }
                 }
-                else if (cbc.SourceType == InputSourceType.Variable)
+                else if (cbc.SourceType == InputSourceType.IncomingVariable)
                 {
                     if (string.IsNullOrEmpty(cbc.TargetVariable))
                     {

@@ -1,8 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
-using Pelvevan.Blazor.Core.Components;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -6,13 +6,10 @@ using Pelvevan.Blazor.Editor.Components.General.FileManagement;
 using Pelvevan.Models.Actions;
 using Syncfusion.Blazor.DropDowns;
 using Syncfusion.Blazor.Navigations;
-using Pelvevan.Blazor.Editor.Shared.Helpers;
 using Syncfusion.Blazor.Popups;
 using Microsoft.AspNetCore.Components.Web;
-using Pelvevan.Blazor.Editor.Components.General.ActionVariables;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;
 
-using Pelvevan.Helpers;
 using Pelvevan.Models.PelvevanModels;
 using Pelvevan.Services.EditorServices;
 using Syncfusion.Blazor.Inputs;
@@ -22,9 +19,7 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Pelvevan.Configuration;
 using Pelvevan.Models;
-using Pelvevan.Blazor.Editor.Components.ActionVariables;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.LoadActions;
 /// <summary>
@@ -238,10 +233,9 @@ public class LoadFileActionEditComponent : PelvevanSolutionComponentBase
             {
                 case LoadingFileTypes.SingleFile:
                     LoadAction.Path.Value = filePath.First();
-                    // The name is the text after the last backslash. For example, "C:\data\in.csv"
-                    // gives "in.csv". A path with only forward slashes keeps its whole text as the
-                    // name.
-                    var text = filePath.First().Split("\\");
+                    // The name is the text after the last directory separator. For example,
+                    // "/data/in.csv" gives "in.csv".
+                    var text = filePath.First().Split(Path.DirectorySeparatorChar);
                     LoadAction.Path.Name =text[text.Length-1];
                     // Path.GetExtension returns an empty string when there is no extension, so
                     // FileType can become "". For example, ".csv" becomes "csv".
@@ -257,7 +251,7 @@ public class LoadFileActionEditComponent : PelvevanSolutionComponentBase
                     // the same file can be added twice.
                     foreach(var fileModel in filePath)
                     {
-                        var name = fileModel.Split("\\");
+                        var name = fileModel.Split(Path.DirectorySeparatorChar);
                         var n =name[name.Length - 1];
                         LoadAction.Files.Parameters.Add(new PelvevanParameter
                         {

@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Components;
-using Pelvevan.Blazor.Editor.Pages.Solutions;
 using Pelvevan.Blazor.Editor.Services;
 using Pelvevan.BusinessControllers;
 using Pelvevan.Models;

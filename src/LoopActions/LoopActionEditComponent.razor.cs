@@ -1,13 +1,10 @@
 using Microsoft.AspNetCore.Components;
-using Pelvevan.Blazor.Editor.Pages.Solutions;
 using Pelvevan.BusinessControllers;
 using Pelvevan.Models.Actions;
 using Pelvevan.Blazor.Editor.Components.Actions.ActionServices;
 using Syncfusion.Blazor.Popups;
 using Pelvevan.Models.ViewModels;
-using Pelvevan.Models.Extensions;
 using Pelvevan.Blazor.Editor.Components.General;
-using Pelvevan.Blazor.Editor.Pages;
 using Pelvevan.Blazor.Editor.Services;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.LoopActions

@@ -11,8 +11,6 @@ using Pelvevan.Core;
 using Pelvevan.Services.EditorServices;
 using Pelvevan.Blazor.Editor.Components.General.Dropdowns;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;
-using Pelvevan.Blazor.Editor.Utils;
-using Pelvevan.Models.Metadata;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Pelvevan.Blazor.Editor.Components.Solution.BusinessEntityComp;
@@ -1069,6 +1067,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodActions
                     MethodActionList.Add(methodAction);
                 }
             }
+            ActionGroupsList = actionService.GetActionsGroupNames(MethodActionList.Cast<IAction>().ToList()).Select(g => g.StringValue);
 
             // The caller list is built only while it is empty. It is filled on the first parameter
             // set and kept afterwards, so callers added later in the session are not picked up
@@ -1137,7 +1136,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodActions
             else
             {
                 MethodAction.IsUserInteractive = true;
-                toastService.ShowSuccess("Method set to Interactive", "");
+                toastService.ShowSuccess("Method set to Interactive");
             }
         }
 
@@ -1161,7 +1160,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodActions
             else
             {
                 MethodAction.IsUserInteractive = false;
-                toastService.ShowSuccess("Method set to UnInteractive", "");
+                toastService.ShowSuccess("Method set to UnInteractive");
             }
         }
 
@@ -1213,7 +1212,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodActions
             // refer to an input. For an input "x", both "Parameter:x" and members such as
             // "Parameter:x.Id" are dropped, but "Parameter:xy" is kept.
             return actionEditService
-                .GetSuggestions(Solution, MethodAction)
+                .GetSuggestions(Solution, MethodAction, null)
                 .Where(suggestion => !inputNames.Any(name =>
                     string.Equals(suggestion.Name, $"Parameter:{name}", StringComparison.Ordinal) ||
                     suggestion.Name.StartsWith($"Parameter:{name}.", StringComparison.Ordinal)))
@@ -1338,7 +1337,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodActions
             if (Validate())
             {
                 MethodAction.Published = true;
-                toastService.ShowSuccess("Action published", "");
+                toastService.ShowSuccess("Action published");
             }
             else
             {
@@ -1406,7 +1405,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodActions
                 NodeGraphEditorState.SaveAction(navigateAction.ActionId);
             }
 
-            NodeGraphEditorState.OnActionEditPopupClose(MethodAction.ActionId);
+            NodeGraphEditorState.CloseEditPopup(MethodAction.ActionId);
             showValidationPopup = false;
             interactivePopup = false;
             unPublishPopup = false;

@@ -1,7 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Pelvevan.Blazor.Editor.Shared;
 using Pelvevan.Models;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.Dashboard.Grid;

@@ -2,8 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Pelvevan.Blazor.BlazorExtensions;
-using Pelvevan.Blazor.Controllers;
-using Pelvevan.Blazor.Editor.Shared;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.Dashboard.Grid;
 using Pelvevan.Models.EditModel.Controller;
@@ -58,9 +56,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodActions
                     builder.OpenElement(14, "div");
                     builder.AddContent(15, "Use in ");
                     builder.OpenElement(16, "b");
-                    // Content is the dashboard object itself, so the shown text comes from its
-                    // ToString.
-                    builder.AddContent(17, dashBoard);
+                    builder.AddContent(17, dashBoard.LayoutName);
                     builder.CloseElement();
                     builder.CloseElement();
                     RenderGoToLink(builder, 19, "Go to " + dashBoard.LayoutName + " Action", () => GoToDashboard(dashBoard.Id));

@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Newtonsoft.Json.Converters;
-using Pelvevan.Blazor.Core.Extensions;
 using Pelvevan.Blazor.Editor.Services;
 using Pelvevan.Models.Actions;
 using Pelvevan.Services;

@@ -2,12 +2,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodCallerActions;
 
 using Pelvevan.Blazor;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.BusinessControllers;
-using Pelvevan.Models.BusinessEntities;
-using Pelvevan.Models.DataManager;
 using Pelvevan.Core;
-using Pelvevan.Models.Extensions;
-using Pelvevan.Models.Garlavia.Parameters;
 using Pelvevan.Models.PelvevanModels;
 using Pelvevan.Services;
 using System.Collections.Generic;
@@ -15,25 +10,15 @@ using System;
 using System.Linq;
 using Pelvevan.BusinessEntities;
 
-using Pelvevan.Blazor.Handlers;
 using Pelvevan.Extensions;
 using Pelvevan.Models;
-using Pelvevan.Models.Forms.Behaviours.Modals;
-using Pelvevan.Models.Handlers;
-using Pelvevan.Models.Garlavia.Resources;
-using Pelvevan.Core.Forms;
-using Pelvevan.Blazor.Controllers;
-using Pelvevan.Core.JavaScript;
-using Syncfusion.Blazor.Grids;
 using Syncfusion.Blazor.Navigations;
-using Pelvevan.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.AspNetCore.Components;
 using Blazored.Toast;
 using Syncfusion.Blazor;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.JSInterop;
-using BlazorInputFile;
 using Microsoft.AspNetCore.Components.Web.Virtualization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -50,16 +35,10 @@ using Microsoft.Extensions.Caching.Distributed;
 using Microsoft.Extensions.Caching.Memory;
 using Syncfusion.Blazor.DropDowns;
 using Pelvevan.Blazor.Editor.Components.General.PelvevanVariable;
-using Syncfusion.XlsIO;
-using Pelvevan.Blazor.Editor.Components.Reporter;
 using Microsoft.Extensions.Hosting;
 using System.Net.Http;
-using Pelvevan.Blazor.Editor.CompoundShared;
-using Pelvevan.Blazor.Editor.Components.General.WizardSteps;
-using Pelvevan.Core.Garlavia.Models;
 using Microsoft.AspNetCore.Components.Rendering;
 using System.Linq.Expressions;
-using Pelvevan.Blazor.Helpers;
 using Microsoft.AspNetCore.Diagnostics;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;
 
@@ -101,7 +80,7 @@ public partial class MethodRequiredParametersComponent : PelvevanSolutionCompone
                 !string.IsNullOrEmpty(input.BusinessEntityName)
                 && (
                     input.Type == ActionVariableTypes.BusinessEntity
-                    || input.Type == ActionVariableTypes.BusinessListEntity
+                    || input.Type == ActionVariableTypes.BusinessEntityList
             ))
             {
                 builder.AddContent(seq++, " " + input.BusinessEntityName);
@@ -162,7 +141,7 @@ public partial class MethodRequiredParametersComponent : PelvevanSolutionCompone
         incomingBusinessListEntityMeta =
             Action
                 .GetAllActionVariableMetas()
-                .Where(variable => variable.Type == ActionVariableTypes.BusinessListEntity)
+                .Where(variable => variable.Type == ActionVariableTypes.BusinessEntityList)
                 .ToList();
     }
 

@@ -2,7 +2,6 @@
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.MethodCallerActions {
     using Pelvevan.Models.Actions;
-    using Pelvevan.Models.Extensions;
     using System.Linq;
 
     public partial class MethodRequiredParametersComponent {
@@ -149,7 +148,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodCallerActions {
                             }
                             __builder.CloseElement();
                             break;
-                        case ActionVariableTypes.BusinessListEntity:
+                        case ActionVariableTypes.BusinessEntityList:
                             __builder.AddMarkupContent(57, "<td class=\"align-middle\"></td>\n                        ");
                             __builder.OpenElement(58, "td");
                             __builder.AddAttribute(59, "class", "align-middle");
@@ -175,7 +174,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodCallerActions {
                         __builder.OpenComponent<Syncfusion.Blazor.Buttons.SfButton>(68);
                         __builder.AddComponentParameter(69, "CssClass", (object)"e-flat e-small");
                         __builder.AddComponentParameter(70, "IconCss", (object)"fas fa-eraser text-secondary");
-                        __builder.AddComponentParameter(71, "Type", (object)"ButtonType.Button");
+                        __builder.AddComponentParameter(71, "Type", (object)Syncfusion.Blazor.Buttons.ButtonType.Button);
                         __builder.AddComponentParameter(72, "title", (object)"Clear the supplied value and use the method default when configured");
                         __builder.AddComponentParameter(73, "aria-label", (object)"Clear supplied value");
                         // The callback targets this component, so it re-renders after ClearValue

@@ -11,7 +11,6 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
     using Pelvevan.Services;
     using Microsoft.JSInterop;
     using Pelvevan.Blazor.Editor.Data;
-    using Pelvevan.BusinessEntities.Admin.Actions;
     using Pelvevan.Blazor.Editor.Services;
     using System.Linq;
     using System.Threading.Tasks;
@@ -19,10 +18,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
     using System.Threading;
     using Pelvevan.Core.BusinessControllers.Actions;
     using Pelvevan.Blazor.Editor.Components.Actions.ActionDebug;
-    using Pelvevan.BusinessControllers.Admin.Triggers;
     using Pelvevan.Models;
-    using Pelvevan.BusinessControllers.Admin.Reports;
-    using Syncfusion.Blazor.Grids;
     using Syncfusion.Blazor.Popups;
 
     /// <summary>

@@ -555,9 +555,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
                 dialog.AddComponentParameter(2, "Content", (RenderFragment)AddDebugParameters);
                 dialog.CloseComponent();
                 dialog.OpenComponent<DialogEvents>(3);
-                // This handler clears saveAsPopup, not showDebugPopup. The debug dialog's own
-                // visibility is reset through VisibleChanged above.
-                dialog.AddComponentParameter(4, "OnClose", EventCallback.Factory.Create<BeforeCloseEventArgs>(this, () => saveAsPopup = false));
+                dialog.AddComponentParameter(4, "OnClose", EventCallback.Factory.Create<BeforeCloseEventArgs>(this, () => showDebugPopup = false));
                 dialog.CloseComponent();
             }));
             builder.CloseComponent();
@@ -625,6 +623,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
                 {
                     userAction.DebugConfiguration ??= new ActionDebugConfiguration();
                     userAction.DebugConfiguration.StartingValues ??= new Dictionary<string, object>();
+                    userAction.DebugConfiguration.Parameters ??= new List<PelvevanParameter>();
 
                     if (userAction.TargetController != null)
                     {
@@ -820,9 +819,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
                             $"YAML specification could not be generated: {ex.Message}");
                     }
 
-                    // Only Internal or External errors block the save. Other error types pass
+                    // Only Error or Critical errors block the save. Other error types pass
                     // validation.
-                    if (saveValidationResults.Any(result => result.Errors.Any(error => error.ErrorType == ErrorType.Internal || error.ErrorType == ErrorType.External)))
+                    if (saveValidationResults.Any(result => result.Errors.Any(error => error.ErrorType == ErrorType.Error || error.ErrorType == ErrorType.Critical)))
                     {
                         saveValidationPopup = true;
                         return false;

@@ -12,15 +12,11 @@ using Blazored.Toast.Services;
 using Pelvevan.Blazor.Core;
 using Pelvevan.Blazor.Editor.Data;
 using Pelvevan.Blazor.Editor.Services;
-using Pelvevan.Blazor.Entities;
 using Pelvevan.Extensions;
-using Pelvevan.Interfaces.Core;
 using Pelvevan.Models;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.Actions.Graph;
 using Pelvevan.Models.PelvevanModels;
-using Pelvevan.Models.PelvevanTree;
-using Pelvevan.Services.Extensions;
 using static System.Linq.Enumerable;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph;
@@ -29,7 +25,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph;
 /// and keeps the node's glow and debug state in step with events from the editor state and the
 /// debug handler. Every subscription made in OnInitialized is removed in Dispose.
 /// </summary>
-public class NodeGraphComponent : DraroMexComponentBase, IDisposable
+public class NodeGraphComponent : PelvevanSolutionComponentBase, IDisposable
 {
     [Parameter]
     public INodeGraph NodeGraph { get; set; }
@@ -457,9 +453,9 @@ public class NodeGraphComponent : DraroMexComponentBase, IDisposable
         {
             onDataSourceEnterHandler = (sourceName) =>
             {
-                // Only an explicit FileData value is compared with the source name. Other
+                // Only a variable FileData value is compared with the source name. Other
                 // parameter types never glow here.
-                if(downloadAction.FileData.ParameterType == PelvevanParameterType.Explicit && downloadAction.FileData.Value == sourceName)
+                if(downloadAction.FileData.ParameterType == PelvevanParameterType.Variable && downloadAction.FileData.Value == sourceName)
                 {
                     NodeGraph.IsGlowing = true;
                     if (!NodeGraphEditorState.GlowingNodes.Contains(NodeGraph))
@@ -524,6 +520,14 @@ public class NodeGraphComponent : DraroMexComponentBase, IDisposable
                 // null check.
                 var ccac = dExitAction.SecondAction as INodeGraph;
                 jsRunTime.InvokeVoidAsync("DrawLine", this.NodeGraph.Id, ccac.Id, "OutputSecond");
+            }
+        }
+        if (NodeGraph is ITripleExitAction tExitAction)
+        {
+            if(tExitAction.ThirdAction != null)
+            {
+                var tcac = tExitAction.ThirdAction as INodeGraph;
+                jsRunTime.InvokeVoidAsync("DrawLine", this.NodeGraph.Id, tcac.Id, "OutputThird");
             }
         }
         this.NodeGraph.NeedsLineDrawing = false;

@@ -30,10 +30,9 @@ public partial class SaveFileActionEditComponent
         if (folderPath != null && folderPath.Count > 0)
         {
             SaveAction.Path.Value = folderPath.First();
-            // Only the first selected entry is used. Splitting on backslash means a Windows-style
-            // path like "C:\Data\Out" yields the display name "Out"; a path without backslashes
-            // keeps the whole string as its name.
-            var paths = folderPath.First().Split("\\");
+            // Only the first selected entry is used. Splitting on the directory separator means a
+            // path like "/data/out" yields the display name "out".
+            var paths = folderPath.First().Split(Path.DirectorySeparatorChar);
             SaveAction.Path.Name = paths[paths.Length - 1];
         }
     }

@@ -3,12 +3,9 @@ using Microsoft.AspNetCore.Components.Web;
 using Pelvevan.Blazor.Editor.Components.Actions.ActionServices;
 using Pelvevan.Blazor.Editor.Components.General;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;
-using Pelvevan.Blazor.Editor.Shared.Components.DialogBoxes.ToastTemplates.ErrorToast;
 using Pelvevan.Models;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.PelvevanModels;
-using Pelvevan.Application.BusinessComponent;
-using Pelvevan.Services.BusinessComponent;
 using Pelvevan.Services.EditorServices;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.SendMailActions
@@ -43,7 +40,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.SendMailActions
             MailAction.BccRecipients ??= new PelvevanParameters();
             MailAction.Attachments ??= new List<MailAttachmentMeta>();
             MailAction.Subject ??= new PelvevanParameter();
-            applicationPath = Pelvevan.Application.PelvevanApplication.Instance.Configuration.ApplicationPath + "xml\\";
+            applicationPath = Path.Combine(Pelvevan.Application.PelvevanApplication.Instance.Configuration.ApplicationPath, "xml");
 
             TemplatesFileName = 
                 atService.GetAllFilesName(applicationPath, "Emails");

@@ -1,12 +1,10 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Pelvevan.Blazor.Controllers;
 using Pelvevan.Blazor.Editor.Components.General;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.EditModel.CopyAction;
-using Pelvevan.Models.Extensions;
 using Pelvevan.Models.PelvevanModels;
 using Syncfusion.Blazor;
 using Syncfusion.Blazor.DropDowns;

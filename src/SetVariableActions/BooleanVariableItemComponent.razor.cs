@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Pelvevan.Blazor.Editor.Components.General;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.EditModel.CopyAction;
-using Pelvevan.Models.Extensions;
 using Pelvevan.Models.PelvevanModels;
 using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.Inputs;
@@ -209,7 +208,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.SetVariableActions
             // Only boolean variables are offered as targets in update mode. The list is rebuilt on
             // every parameter set, so it follows changes made to the action's variables by the
             // parent.
-            incomingNumberVariableSource = SetVariableAction.GetActionVariables(x => x.Type == ActionVariableTypes.boolean);
+            incomingNumberVariableSource = SetVariableAction.GetActionVariables(x => x.Type == ActionVariableTypes.Boolean);
         }
         /// <summary>
         /// async void means the caller cannot await this, and an exception thrown by the parent's
@@ -229,7 +228,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.SetVariableActions
             await OnNameChange.InvokeAsync();
 
         }
-        private void HandleDelete(Models.EditModel.CopyAction.ConstraintsEditModel constraint)
+        private void HandleDelete(Pelvevan.Models.EditModel.CopyAction.ConstraintsEditModel constraint)
         {
 
             // Removing from the list while the foreach above is running would throw. This is safe

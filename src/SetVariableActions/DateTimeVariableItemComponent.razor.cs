@@ -1,9 +1,7 @@
 using Blazored.Toast.Services;
 using Microsoft.AspNetCore.Components;
 using Pelvevan.Blazor.Editor.Components.General;
-using Pelvevan.Helpers;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Extensions;
 using Pelvevan.Models.PelvevanModels;
 using System;
 using System.Collections.Generic;

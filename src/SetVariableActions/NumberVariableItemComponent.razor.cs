@@ -1,17 +1,10 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
-using Pelvevan.Blazor.Editor.Components.Base;
 using Pelvevan.Blazor.Editor.Components.General;
 using Pelvevan.Core;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Core;
-using Pelvevan.Models.Extensions;
 using Pelvevan.Models.PelvevanModels;
-using Pelvevan.Models.PelvevanUI.Types;
-using Pelvevan.Services.Logical;
 using Syncfusion.Blazor.DropDowns;
-using Syncfusion.Blazor.InPlaceEditor;
-using Syncfusion.Blazor.ProgressBar;
 using System;
 using System.Collections.Generic;
 using System.Linq;

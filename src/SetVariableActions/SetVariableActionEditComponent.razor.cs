@@ -16,7 +16,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.SetVariableActions
     {
         #region Serivce
         [Inject]
-        private Services.EditorServices.IActionEditService actionEditService { get; set; }
+        private Pelvevan.Services.EditorServices.IActionEditService actionEditService { get; set; }
         #endregion
         #region GUI Events
         private SetNumberVaribaleItem numberVariableItem;
@@ -219,10 +219,17 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.SetVariableActions
                                         __builder5.OpenComponent<Pelvevan.Blazor.Editor.Components.Actions.SetVariableActions.BooleanVariableItemComponent>(83);
                                         __builder5.AddComponentParameter(84, "SetVariableAction", SetVariableAction);
                                         __builder5.AddComponentParameter(85, "BooleanVariableItem", booleanVariableItem);
+                                        __builder5.AddComponentParameter(107, "OnVariableCreate", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Pelvevan.Models.Actions.SetBooleanVariableItem>(this, SetVariableItem));
                                         __builder5.AddComponentParameter(86, "OnNameChange", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => StateHasChanged()));
                                         __builder5.CloseComponent();
                                         break;
                                     case VariableTypes.Array:
+                                        __builder5.OpenComponent<Pelvevan.Blazor.Editor.Components.Actions.SetVariableActions.ArrayVariableItemComponent>(108);
+                                        __builder5.AddComponentParameter(109, "SetVariableAction", SetVariableAction);
+                                        __builder5.AddComponentParameter(110, "ArrayVariableItem", arrayVariableItem);
+                                        __builder5.AddComponentParameter(111, "OnVariableCreate", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Pelvevan.Models.Actions.SetArrayVariableOperator>(this, SetVariableItem));
+                                        __builder5.AddComponentParameter(112, "OnNameChange", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, () => StateHasChanged()));
+                                        __builder5.CloseComponent();
                                         break;
                                 }
                             }

@@ -5,7 +5,6 @@ using Syncfusion.Blazor.Inputs;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Pelvevan.Models.Extensions;
 using Pelvevan.Models.PelvevanModels;
 using Pelvevan.Blazor.Editor.Components.General;
 using Pelvevan.Blazor.Editor.Components.General.ParametersAndConditions;

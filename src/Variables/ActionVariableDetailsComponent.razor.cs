@@ -2,8 +2,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Pelvevan.Blazor.Editor.Data;
-using Pelvevan.Blazor.Editor.Shared.Components;
-using Pelvevan.Blazor.Editor.Store;
 using Pelvevan.Models;
 using Pelvevan.Models.Actions;
 using Syncfusion.Blazor.Inputs;
@@ -11,7 +9,6 @@ using Syncfusion.Blazor.Popups;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Pelvevan.Blazor.Editor.Services;
-using Pelvevan.Blazor.Editor.Shared;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.Variables
 {

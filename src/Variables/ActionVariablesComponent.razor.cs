@@ -1,8 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Pelvevan.Blazor.Editor.Data;
-using Pelvevan.Blazor.Editor.Shared;
-using Pelvevan.Blazor.Editor.Store;
 using Pelvevan.Models.Actions;
 using Syncfusion.Blazor.Popups;
 using Pelvevan.Blazor.Editor.Services;

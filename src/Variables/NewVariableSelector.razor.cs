@@ -1,8 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Pelvevan.Blazor.Editor.Components.Actions.InputParameters;
-using Pelvevan.Blazor.Editor.Components.Actions.SourceActions;
 using Pelvevan.Blazor.Editor.Data;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.EditModel.BusinessEntity;
@@ -28,7 +26,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.Variables
         [Inject] private IActionEditService actionEditService { get; set; }
         [Inject] private IBusinessEntityEditService businessEntityEs { get; set; }
 
-        [CascadingParameter(Name = nameof(NodeGraphEditorState))] public NodeGraphEditState NodeGraphEditState { get; set; }
+        [CascadingParameter(Name = "NodeGraphEditorState")] public NodeGraphEditState NodeGraphEditState { get; set; }
 
         [Parameter] public bool IsIncomingMeta { get; set; } = false;
         [Parameter] public List<ActionVariableMeta> ActionVariableMetaList { get; set; }

@@ -70,6 +70,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.WhileLoopActions
                 // Guarantees at least one group is shown, so the editor is never empty.
                 if (WhileLoopAction.OrConstraint == null || WhileLoopAction.OrConstraint.Count == 0)
                 {
+                    WhileLoopAction.OrConstraint ??= new();
                     WhileLoopAction.OrConstraint.Add(new ConstraintsEditModel());
                 }
             }

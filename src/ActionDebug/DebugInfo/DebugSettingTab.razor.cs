@@ -1,10 +1,6 @@
-using Pelvevan.Blazor.Components.Base;
-using Pelvevan.Blazor.Services.StateContainer;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Core;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using Pelvevan.Models.BusinessEntities;
 using Pelvevan.Models.PelvevanModels;
 using System.ComponentModel;
 

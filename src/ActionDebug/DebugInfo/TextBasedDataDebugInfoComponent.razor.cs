@@ -1,14 +1,9 @@
-using Pelvevan.Blazor.Services.StateContainer;
 using Syncfusion.Blazor.Popups;
-using Syncfusion.Blazor.Splitter;
 using System.Xml;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Brism;
-using Pelvevan.Blazor.Components.Base;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Core;
-using Pelvevan.Blazor.Services.Interfaces;
 using System.Text.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

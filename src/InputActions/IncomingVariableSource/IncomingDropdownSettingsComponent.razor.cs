@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Components;
-using Pelvevan.Blazor.Core.Components;
 using Pelvevan.Models.Actions;
 using System.Collections.Generic;
 

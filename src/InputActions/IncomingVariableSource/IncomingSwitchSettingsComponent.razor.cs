@@ -1,4 +1,3 @@
-using Pelvevan.Blazor.Core.Components;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions.IncomingVariableSource
 {

@@ -5,7 +5,6 @@ using Pelvevan.Blazor.Models;
 using Pelvevan.BusinessEntities;
 using Syncfusion.Blazor.Popups;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Services;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo.BusinessEntityViewer
 {

@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Pelvevan.Blazor.Models;
 using Pelvevan.BusinessEntities;
 using Pelvevan.Models.Actions;
-using Pelvevan.Models.Services;
 using Syncfusion.Blazor.Popups;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo.BusinessEntityViewer

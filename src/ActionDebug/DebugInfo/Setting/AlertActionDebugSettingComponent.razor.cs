@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.Components;
-using Pelvevan.Blazor.Components.Base;
 using Pelvevan.Models.Actions;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo.Setting

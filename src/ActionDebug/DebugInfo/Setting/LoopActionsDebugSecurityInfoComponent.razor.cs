@@ -29,7 +29,7 @@ public class LoopActionsDebugSecurityInfoComponent : PelvevanSolutionComponentBa
             // The child is given a list, not a single variable. If no incoming cascaded variable
             // has the target ID, it receives an empty list; if several share the ID, all of them
             // are shown.
-            __builder.OpenComponent<Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo.Setting.ActionVariableDebugInfoComponent>(2);
+            __builder.OpenComponent<Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo.ActionVariableDebugInfoComponent>(2);
             // ToList takes a snapshot of the matches at render time. A later change to
             // IncomingCascadedVariables shows only after the next render.
             __builder.AddComponentParameter(3, "ActionVariables", (object)((IEnumerable<Pelvevan.Models.Actions.ActionVariable>)LoopAction.IncomingCascadedVariables).Where<Pelvevan.Models.Actions.ActionVariable>((Func<Pelvevan.Models.Actions.ActionVariable, bool>)(x => x.ID == LoopAction.LoopTarget)).ToList<Pelvevan.Models.Actions.ActionVariable>());

@@ -69,7 +69,7 @@ public class SendMailActionDebugSettingComponent : PelvevanSolutionComponentBase
         // CC is skipped when it is null or has no parameters, so no empty heading is rendered.
         if (this.SendMailAction.CCRecipients != null && this.SendMailAction.CCRecipients.Parameters.Count > 0)
         {
-            __builder.AddMarkupContent(28, "<div class=\"variable-name\">Recipient</div>");
+            __builder.AddMarkupContent(28, "<div class=\"variable-name\">CC</div>");
             foreach (Pelvevan.Models.PelvevanModels.PelvevanParameter recipient in this.SendMailAction.CCRecipients.Parameters)
             {
                 __builder.OpenElement(29, "div");
@@ -86,7 +86,7 @@ public class SendMailActionDebugSettingComponent : PelvevanSolutionComponentBase
         // BCC uses the same null-or-empty guard as CC.
         if (this.SendMailAction.BccRecipients != null && this.SendMailAction.BccRecipients.Parameters.Count > 0)
         {
-            __builder.AddMarkupContent(34, "<div class=\"variable-name\">Recipient</div>");
+            __builder.AddMarkupContent(34, "<div class=\"variable-name\">BCC</div>");
             foreach (Pelvevan.Models.PelvevanModels.PelvevanParameter recipient in this.SendMailAction.BccRecipients.Parameters)
             {
                 __builder.OpenElement(35, "div");
@@ -101,7 +101,7 @@ public class SendMailActionDebugSettingComponent : PelvevanSolutionComponentBase
         // Attachments are rendered only when the list exists and is non-empty.
         if (this.SendMailAction.Attachments != null && this.SendMailAction.Attachments.Count > 0)
         {
-            __builder.AddMarkupContent(40, "<div class=\"variable-name\">Recipient</div>");
+            __builder.AddMarkupContent(40, "<div class=\"variable-name\">Attachments</div>");
             foreach (MailAttachmentMeta attachment in this.SendMailAction.Attachments)
             {
                 __builder.OpenElement(41, "div");

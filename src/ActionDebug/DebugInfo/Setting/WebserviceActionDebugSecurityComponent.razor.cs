@@ -42,7 +42,7 @@ public class WebserviceActionDebugSecurityComponent : PelvevanSolutionComponentB
 
         // Body is shown only for methods other than GET and DELETE; for those two the header block
         // closes without a body section.
-        if (WebServiceAction.Method != WebServiceMethods.Get && WebServiceAction.Method != WebServiceMethods.Delete)
+        if (WebServiceAction.Method != WebServiceMethods.GET && WebServiceAction.Method != WebServiceMethods.DELETE)
         {
             builder.AddMarkupContent(14, "<div class=\"variable-name\">Body</div>");
             builder.OpenElement(15, "div");

@@ -303,7 +303,7 @@ namespace Pelvevan.Blazor.Editor.Data
             await jsRunTime.InvokeVoidAsync("removeLine", Parent.Id, child.Id);
             IAction action = Parent as IAction;
             IAction childAction = child as IAction;
-            // Either link is cleared only if it points to this child. A child that is not linked
+            // Each link is cleared only if it points to this child. A child that is not linked
             // leaves the model unchanged, although its line is still removed.
             if (childAction == action.Action)
             {
@@ -314,6 +314,13 @@ namespace Pelvevan.Blazor.Editor.Data
                 if (childAction == doubleExitAction.SecondAction)
                 {
                     doubleExitAction.SecondAction = null;
+                }
+            }
+            if (action is ITripleExitAction tripleExitAction)
+            {
+                if (childAction == tripleExitAction.ThirdAction)
+                {
+                    tripleExitAction.ThirdAction = null;
                 }
             }
             RefreshPassOnVariables();
@@ -482,7 +489,7 @@ namespace Pelvevan.Blazor.Editor.Data
         public bool IsPropertyVisible(BusinessEntityEditModel businessEntity, string propertyName, EditModes editMode)
         {
             // The base property must exist. Primary keys are never shown, in either mode.
-            Pelvevan.Models.EditModel.BusinessEntity.Property property = businessEntity.GetProperty(propertyName);
+            Pelvevan.Models.EditModel.Property property = businessEntity.GetProperty(propertyName);
             Pelvevan.Models.EditModel.Property baseProperty = businessEntity.GetBaseProperty(propertyName);
             if (baseProperty.PrimaryKey)
             {
@@ -712,6 +719,12 @@ namespace Pelvevan.Blazor.Editor.Data
                     break;
                 case NavigationAction navigationAction:
                     IsVariableInUse(navigationAction, variable, ref usedVariableActionPairs, newVariableName);
+                    break;
+                case MethodCallerAction methodCallerAction:
+                    IsVariableInUse(methodCallerAction, variable, ref usedVariableActionPairs, newVariableName);
+                    break;
+                case ReturnAction returnAction:
+                    IsVariableInUse(returnAction, variable, ref usedVariableActionPairs, newVariableName);
                     break;
                 default:
                     break;

@@ -148,9 +148,8 @@ namespace Pelvevan.Blazor.Editor.Services
 
             try
             {
-                // In Input mode Sbe stays null, so reading Sbe.Data throws here and the run ends
-                // in the swallowed catch.
-                await this.actionHandler.RunUserAction(solution, userAction, Sbe.Data);
+                // In Input mode Sbe stays null and the run gets no record data.
+                await this.actionHandler.RunUserAction(solution, userAction, Sbe?.Data);
             }
 
             catch (Exception e)

@@ -33,7 +33,7 @@ namespace Pelvevan.Blazor.Editor.Services
             // the check above.
             scannedMethodIds.Add(method.ActionId);
 
-            var userInteractiveActions = method.GetChildrenOfType<Models.Actions.IUserInteractive>();
+            var userInteractiveActions = method.GetChildrenOfType<Pelvevan.Models.Actions.IUserInteractive>();
 
             if (userInteractiveActions != null && userInteractiveActions.Count() > 0)
             {
@@ -48,7 +48,7 @@ namespace Pelvevan.Blazor.Editor.Services
                 }
             }
 
-            var methodCallerActions = method.GetChildrenOfType<Models.Actions.MethodCallerAction>();
+            var methodCallerActions = method.GetChildrenOfType<Pelvevan.Models.Actions.MethodCallerAction>();
 
             if (methodCallerActions != null && methodCallerActions.Count() > 0)
             {

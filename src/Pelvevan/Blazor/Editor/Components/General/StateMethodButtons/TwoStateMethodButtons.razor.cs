@@ -3,12 +3,10 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Newtonsoft.Json.Linq;
 using Pelvevan.Blazor.Editor.Components.Actions.MethodCallerActions;
-using Pelvevan.Blazor.Editor.Components.Entities.Method.SharePointActions;
 using Pelvevan.Blazor.Editor.Components.General.PelvevanVariable;
 using Pelvevan.Blazor.Editor.Models;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.EditModel.BusinessEntity;
-using static Pelvevan.Blazor.Editor.Components.Entities.Method.Project;
 
 namespace Pelvevan.Blazor.Editor.Components.General.StateMethodButtons
 {
@@ -254,7 +252,7 @@ namespace Pelvevan.Blazor.Editor.Components.General.StateMethodButtons
                     case "bool":
                     case "tinyint":
                     case "boolean":
-                        ReturnType.Add(ActionVariableTypes.Bool);
+                        ReturnType.Add(ActionVariableTypes.Boolean);
                         break;
 
 

@@ -1,0 +1,2 @@
+global using Pelvevan.Blazor.Core;
+global using Pelvevan.Core.BusinessControllers.Actions;

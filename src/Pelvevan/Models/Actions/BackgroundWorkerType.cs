@@ -1,0 +1,10 @@
+namespace Pelvevan.Models.Actions;
+
+/// <summary>
+/// How a BackgroundAction is started.
+/// </summary>
+public enum BackgroundWorkerType
+{
+    Scheduled,
+    Recurrent
+}

@@ -1,0 +1,10 @@
+namespace Pelvevan.Models.Actions;
+
+/// <summary>
+/// Page orientation of a PDF conversion.
+/// </summary>
+public enum ConvertorOrientation
+{
+    Portrait,
+    Landscape
+}

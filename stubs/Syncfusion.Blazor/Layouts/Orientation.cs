@@ -1,0 +1,5 @@
+// Stand-in for Syncfusion's splitter orientation (namespace Syncfusion.Blazor.Layouts).
+namespace Syncfusion.Blazor.Layouts
+{
+    public enum Orientation { Horizontal, Vertical }
+}
