@@ -9,11 +9,6 @@ builder.Services.AddPelvevanEditor(builder.Configuration);
 
 var app = builder.Build();
 
-if (!app.Environment.IsDevelopment())
-{
-    app.UseExceptionHandler("/Error", createScopeForErrors: true);
-}
-
 app.UseAntiforgery();
 app.MapStaticAssets();
 app.MapRazorComponents<App>()

@@ -29,11 +29,12 @@ public static class ServiceCollectionExtensions
 
         // Actions are kept and copied through Newtonsoft with the names of their classes, so an
         // IAction (and every interface-typed step behind it) reads back as the class it was;
-        // enums are written by name.
+        // enums are written by name, and a missing value keeps the default its class sets.
         var jsonSerializerSettings = new JsonSerializerSettings
         {
             TypeNameHandling = TypeNameHandling.Auto,
             ObjectCreationHandling = ObjectCreationHandling.Replace,
+            NullValueHandling = NullValueHandling.Ignore,
             Converters = { new StringEnumConverter() }
         };
         services.AddSingleton(jsonSerializerSettings);

@@ -25,8 +25,8 @@ public class UserAction : BaseAction, IStartingAction, ICancelOnErrorAction
     public bool AllowCancel { get; set; }
     public PelvevanButtonStyle ButtonStyle { get; set; } = new();
     public PelvevanParameter DisplayLabel { get; set; } = new();
-    public ConstraintsEditModel VisibleConstraints { get; set; }
-    public ConstraintsEditModel EnableConstraints { get; set; }
+    public ConstraintsEditModel VisibleConstraints { get; set; } = new();
+    public ConstraintsEditModel EnableConstraints { get; set; } = new();
     /// <summary>
     /// Method deciding whether the button shows; used when IsActive.
     /// </summary>
