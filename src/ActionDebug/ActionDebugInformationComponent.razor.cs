@@ -35,6 +35,9 @@ public partial class ActionDebugInformationComponent : PelvevanSolutionComponent
             case BreakpointResult.StepInto:
                 await ActionDebugHandler!.StepInto();
                 break;
+            case BreakpointResult.StepOut:
+                await ActionDebugHandler!.StepOut();
+                break;
             case BreakpointResult.MoveToNextAction:
                 await ActionDebugHandler!.NextAction();
                 break;

@@ -251,15 +251,15 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
 
         private int IntegerMaxLength(InputNumericSettings inputSettings)
         {
-            // A stored maximum of 0 counts as "no limit", so the box is capped at int.MaxValue
+            // A stored maximum of 0, or none (a cleared box), counts as "no limit", so the box is capped at int.MaxValue
             // instead. A real upper bound of 0 therefore cannot be expressed.
-            return inputSettings.Max.IntValue == 0 ? int.MaxValue : inputSettings.Max.IntValue.Value;
+            return inputSettings.Max.IntValue.GetValueOrDefault() == 0 ? int.MaxValue : inputSettings.Max.IntValue.Value;
         }
 
         private int IntegerMinLength(InputNumericSettings inputSettings)
         {
             // Same rule for the minimum: a stored 0 widens the lower bound to int.MinValue.
-            return inputSettings.Min.IntValue == 0 ? int.MinValue : inputSettings.Min.IntValue.Value;
+            return inputSettings.Min.IntValue.GetValueOrDefault() == 0 ? int.MinValue : inputSettings.Min.IntValue.Value;
         }
 
         private bool showPass = false;
@@ -269,13 +269,13 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
         {
             // Decimal bounds also fall back to the int range, so a stored 0 becomes 2147483647,
             // not double.MaxValue.
-            return inputSettings.Max.DoubleValue == 0 ? int.MaxValue : inputSettings.Max.DoubleValue.Value;
+            return inputSettings.Max.DoubleValue.GetValueOrDefault() == 0 ? int.MaxValue : inputSettings.Max.DoubleValue.Value;
         }
 
         private double DecimalMinLength(InputNumericSettings inputSettings)
         {
             // A stored 0 becomes -2147483648.
-            return inputSettings.Min.DoubleValue == 0 ? int.MinValue : inputSettings.Min.DoubleValue.Value;
+            return inputSettings.Min.DoubleValue.GetValueOrDefault() == 0 ? int.MinValue : inputSettings.Min.DoubleValue.Value;
         }
         #endregion
 

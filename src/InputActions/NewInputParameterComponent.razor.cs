@@ -445,7 +445,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
                 // Source-based types first take a snapshot through SetCacheSourceBaseSettings. A
                 // fresh SourceBaseSettings is created only when no cached settings exist, so
                 // switching between RadioButton, Combobox, Dropdown and Tags keeps the source
-                // settings already on the parameter.
+                // settings, and coming back from another type restores the cached ones.
                 case "RadioButton":
                 case "ComboBox":
                 case "DropDown":
@@ -453,10 +453,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
                     if (IsNewParameter)
                     {
                         SetCacheSourceBaseSettings();
-                        if (cacheSourceBaseSettings == null)
-                        {
-                            InputActionParameter.InputSettings = new SourceBaseSettings();
-                        }
+                        InputActionParameter.InputSettings = cacheSourceBaseSettings ?? new SourceBaseSettings();
                         
                         InputActionParameter.InputValue = "";
                     }

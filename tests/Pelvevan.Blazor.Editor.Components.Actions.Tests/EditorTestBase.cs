@@ -60,12 +60,10 @@ public abstract class EditorTestBase : BunitContext
 
     private static string FindRepositoryRoot()
     {
-        var directory = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(directory.FullName, "Pelvevan.Editor.sln")))
-        {
-            directory = directory.Parent;
-        }
-        return directory.FullName;
+        // Set by the test project at build time, so it holds wherever the binaries are built to.
+        return typeof(EditorTestBase).Assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyMetadataAttribute), false)
+            .Cast<System.Reflection.AssemblyMetadataAttribute>()
+            .Single(attribute => attribute.Key == "RepositoryRoot").Value;
     }
 
     private static void CopyFolder(string source, string target)

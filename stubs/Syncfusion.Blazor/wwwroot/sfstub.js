@@ -24,7 +24,11 @@ export function attachContextMenu(key, selector, menuId, dotnet) {
     const onContextMenu = e => {
         if (!matches(e.target, selector)) return;
         e.preventDefault();
-        dotnet.invokeMethodAsync('OpenFromBrowser', e.clientX, e.clientY).catch(() => { });
+        const open = () => dotnet.invokeMethodAsync('OpenFromBrowser', e.clientX, e.clientY).catch(() => { });
+        // Linux and macOS raise contextmenu on mouse-down: open once the button is up, as on Windows,
+        // so that a mouse-up handler of the target (a graph node closes open menus there) runs first.
+        if (e.buttons & 2) document.addEventListener('mouseup', () => setTimeout(open, 0), { once: true, capture: true });
+        else open();
     };
     const onMouseDown = e => {
         const menu = document.getElementById(menuId);

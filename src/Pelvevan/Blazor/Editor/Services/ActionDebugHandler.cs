@@ -338,6 +338,14 @@ namespace Pelvevan.Blazor.Editor.Services
             TaskCompletionSource?.SetResult(BreakpointResult.StepInto);
         }
 
+        public async Task StepOut()
+        {
+            BreakPointActive = false;
+            OnDebugStatusChange?.Invoke();
+            OnBreakpointContinue?.Invoke(DebuggingAction);
+            TaskCompletionSource?.SetResult(BreakpointResult.StepOut);
+        }
+
         public async Task NextAction()
         {
             BreakPointActive = false;

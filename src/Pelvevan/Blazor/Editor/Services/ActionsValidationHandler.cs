@@ -60,8 +60,9 @@ namespace Pelvevan.Blazor.Editor.Services
 
                     var foundMethod = actionService.GetMethodAction(solution, methodCallerAction.MethodId, true);
 
-                    // The lookup result is used without a null check, so an id that matches no
-                    // method throws here.
+                    // A caller whose method the solution no longer has is skipped as well.
+                    if (foundMethod == null) continue;
+
                     if (foundMethod.IsUserInteractive)
                     {
                         resultLog.Add(new HasInterActiveActionsLog()

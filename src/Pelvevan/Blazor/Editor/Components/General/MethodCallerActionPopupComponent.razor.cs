@@ -7,6 +7,7 @@ using Pelvevan.Blazor.Editor.Models;
 using Pelvevan.Blazor.Editor.Services;
 using Pelvevan.Services;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Pelvevan.Blazor.Editor.Components.General
 {
@@ -65,6 +66,8 @@ namespace Pelvevan.Blazor.Editor.Components.General
         [Inject] private ISolutionService solutionService { get; set; }
 
         [Inject] private IActionService actionService { get; set; }
+
+        [Inject] private JsonSerializerSettings jsonSerializerSettings { get; set; }
 
         private bool showEditPopup = false; // Controls whether the edit popup is shown.
         private string returnValue = "";
@@ -295,7 +298,9 @@ namespace Pelvevan.Blazor.Editor.Components.General
         {
             // Deep copy through a JSON round trip, so edits made in the popup reach the bound
             // MethodCallerAction only on save; cancel just drops the copy.
-            draftMethodCallerAction = JsonConvert.DeserializeObject<MethodCallerAction>(JsonConvert.SerializeObject(MethodCallerAction));
+            // The app's settings carry the type names of the interface-typed members; the steps
+            // after the caller are left out, as the popup does not edit them.
+            draftMethodCallerAction = WithoutNextSteps(MethodCallerAction).ToObject<MethodCallerAction>(JsonSerializer.Create(jsonSerializerSettings));
 
             var selectedMethod = GetSelectedMethod(draftMethodCallerAction);
             // The prompt appears only when a method is selected, still exists in the solution and
@@ -339,7 +344,11 @@ namespace Pelvevan.Blazor.Editor.Components.General
 
             // Writes the draft back into the existing instance instead of replacing it, so the
             // parent keeps its reference and sees the saved values.
-            JsonConvert.PopulateObject(JsonConvert.SerializeObject(draftMethodCallerAction), MethodCallerAction);
+            // The steps after the caller are left out, so the graph keeps its own step objects.
+            using (var reader = WithoutNextSteps(draftMethodCallerAction).CreateReader())
+            {
+                JsonSerializer.Create(jsonSerializerSettings).Populate(reader, MethodCallerAction);
+            }
 
             var selectedMethod = solutionService.GetSolutionConfigurations(Solution).Actions
                 .OfType<MethodAction>()
@@ -432,6 +441,13 @@ namespace Pelvevan.Blazor.Editor.Components.General
             {
                 validationMessage = error.Message;
             }
+        }
+
+        private JObject WithoutNextSteps(MethodCallerAction methodCallerAction)
+        {
+            var json = JObject.FromObject(methodCallerAction, JsonSerializer.Create(jsonSerializerSettings));
+            json.Remove(nameof(MethodCallerAction.Action));
+            return json;
         }
 
         private List<ActionVariableMeta> CloneReturnParameters(IEnumerable<ActionVariableMeta> returnParameters)

@@ -1,0 +1,166 @@
+using AngleSharp.Dom;
+using Bunit;
+using Pelvevan.Blazor.Editor.Data;
+using Pelvevan.Models.Actions;
+using Pelvevan.Services.EditorServices;
+
+namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
+
+/// <summary>
+/// Issue 10 job 6, entity and data family: each kind's settings editor as the edit popup
+/// (ActionEditPopupComponent) picks it, changed like a user would, with the result read back from
+/// the action.
+/// </summary>
+public class EntityDataEditorTests : EditorTestBase
+{
+    private IRenderedComponent<ActionEditPopupComponent> OpenPopup(IAction action)
+    {
+        var state = new NodeGraphEditState(action, JSInterop.JSRuntime);
+        var popup = RenderInSolution<ActionEditPopupComponent>(p => p
+            .AddCascadingValue("NodeGraphEditorState", state)
+            .Add(c => c.Action, action));
+        popup.Find(".edit-button button").Click();
+        return popup;
+    }
+
+    private static IElement Select(IRenderedComponent<ActionEditPopupComponent> popup, string optionText)
+        => popup.FindAll("select").First(s => s.QuerySelectorAll("option").Any(o => o.TextContent.Trim() == optionText));
+
+    /// <summary>The index value the stand-in dropdown list gives an item.</summary>
+    private static string OptionValue(IElement select, string optionText)
+        => select.QuerySelectorAll("option").First(o => o.TextContent.Trim() == optionText).GetAttribute("value");
+
+    [Theory]
+    [InlineData(typeof(CreateEntityAction), "Not Requierd")]
+    [InlineData(typeof(CreateEntityFormAction), "PreDefined Parameter")]
+    [InlineData(typeof(UpdateEntityAction), "Update Parameters")]
+    [InlineData(typeof(UpdateEntityFormAction), "Update Parameters")]
+    [InlineData(typeof(DeleteEntityAction), "Target Identifier")]
+    [InlineData(typeof(GetEntityAction), "SubControllers")]
+    [InlineData(typeof(GetEntityListAction), "Where Constraint")]
+    [InlineData(typeof(DeleteEntityListAction), "Where Constraint")]
+    [InlineData(typeof(UpdateEntityListAction), "Where Constraint")]
+    public void Entity_editor_picks_a_controller_and_sets_its_switches(Type kind, string sectionOfTheEntity)
+    {
+        var action = (IAction)Activator.CreateInstance(kind);
+        var popup = OpenPopup(action);
+        Assert.DoesNotContain(sectionOfTheEntity, popup.Markup);
+
+        Select(popup, "Customers").Change("Customers");
+        popup.FindAll("input[role=switch]")[1].Change(true);
+
+        dynamic entityAction = action;
+        Assert.True((bool)entityAction.SuppressError);
+        Assert.Equal("Customer", GetService<IBusinessEntityEditService>().Get(Solution, (string)entityAction.TargetName).Name);
+        Assert.Contains(sectionOfTheEntity, popup.Markup);
+        Assert.Equal("Customers", Select(popup, "Customers").GetAttribute("value"));
+    }
+
+    [Fact]
+    public void Create_adds_the_required_properties_once_and_keeps_them_on_reopen()
+    {
+        var action = new CreateEntityAction();
+        var popup = OpenPopup(action);
+        Select(popup, "Customers").Change("Customers");
+        popup.FindAll("input[type=text]").Last().Change("Ann");
+
+        Assert.Equal(new[] { "Id", "Name" }, action.CreateParameters.Parameters.Select(p => p.Name));
+        Assert.Equal("Ann", action.CreateParameters.Parameters[1].Value);
+
+        var reopened = OpenPopup(action);
+        Assert.Contains("Not Requierd", reopened.Markup);
+        Assert.Equal(2, action.CreateParameters.Parameters.Count);
+    }
+
+    [Fact]
+    public void Where_constraint_without_a_field_says_it_cannot_be_empty_until_one_is_picked()
+    {
+        var action = new GetEntityListAction();
+        var popup = OpenPopup(action);
+        Select(popup, "Customers").Change("Customers");
+        popup.Find("button[title='Add condition']").Click();
+
+        popup.Find(".constraints-list").Closest("form").Submit();
+        Assert.Contains("Field cannot be empty!", popup.Markup);
+
+        Select(popup, "Email").Change("Email");
+        Assert.Equal("Email", action.WhereConstraints.Constraint.Single().PropertyName);
+        Assert.DoesNotContain("Field cannot be empty!", popup.Markup);
+    }
+
+    [Fact]
+    public void Lookup_editor_picks_the_lookup_and_offers_its_columns_for_the_where_condition()
+    {
+        var action = new GetLookupAction();
+        var popup = OpenPopup(action);
+        var lookups = Select(popup, "Cities");
+        lookups.Change(OptionValue(lookups, "Cities"));
+
+        Assert.Equal("Cities", action.TargetName);
+        Assert.Contains("Where condition", popup.Markup);
+        popup.Find("button[title='Add condition']").Click();
+        var columns = Select(popup, "Country");
+        columns.Change("Country");
+        Assert.Equal("Country", action.Constraints.Constraint.Single().PropertyName);
+    }
+
+    [Fact]
+    public void Export_editor_reads_the_xslt_parameters_of_the_picked_template()
+    {
+        var action = new ExportAction();
+        var popup = OpenPopup(action);
+        var folders = Select(popup, "Reports");
+        folders.Change(OptionValue(folders, "Reports"));
+        var files = Select(popup, "CustomerSummary.xslt");
+        files.Change(OptionValue(files, "CustomerSummary.xslt"));
+
+        Assert.Equal("Reports", action.FolderName);
+        Assert.Equal("CustomerSummary.xslt", action.TemplateName);
+        Assert.Equal(new[] { "Title", "Discount" }, action.TemplateParameters.Parameters.Select(p => p.Name));
+    }
+
+    [Fact]
+    public void Save_editor_keeps_overwrite_and_increment_exclusive()
+    {
+        var action = new SaveFileAction();
+        var popup = OpenPopup(action);
+        popup.FindAll("input[role=switch]")[0].Change(true);
+        popup.FindAll("input[role=switch]")[1].Change(true);
+
+        Assert.True(action.CanIncrementIfExist);
+        Assert.False(action.CanOverwrite);
+    }
+
+    [Theory]
+    [InlineData(typeof(DataParserAction))]
+    [InlineData(typeof(LoadFileAction))]
+    [InlineData(typeof(DownloadAction))]
+    [InlineData(typeof(ConvertorAction))]
+    public void Data_editor_writes_its_first_setting_into_the_action(Type kind)
+    {
+        var action = (IAction)Activator.CreateInstance(kind);
+        var popup = OpenPopup(action);
+        switch (action)
+        {
+            case DataParserAction parser:
+                var inputTypes = Select(popup, "Regex");
+                inputTypes.Change(OptionValue(inputTypes, "Regex"));
+                Assert.Equal(DataParserInputTypes.Regex, parser.InputType);
+                break;
+            case LoadFileAction load:
+                var loadTypes = Select(popup, "MultipleFiles");
+                loadTypes.Change(OptionValue(loadTypes, "MultipleFiles"));
+                Assert.Equal(LoadingFileTypes.MultipleFiles, load.LoadingFileType);
+                break;
+            case DownloadAction download:
+                popup.Find(".parameter-table input[type=text]").Change("report.csv");
+                Assert.Equal("report.csv", download.FileName.Value);
+                break;
+            case ConvertorAction convertor:
+                var outputs = Select(popup, "Image");
+                outputs.Change(OptionValue(outputs, "Image"));
+                Assert.Equal(ConvertorOutputType.Image, convertor.OutputType);
+                break;
+        }
+    }
+}
