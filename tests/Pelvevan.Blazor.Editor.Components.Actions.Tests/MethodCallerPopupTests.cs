@@ -43,7 +43,7 @@ public class MethodCallerPopupTests : EditorTestBase
         popup.Find(".action-method-selector button.e-ddl-value, button.e-ddl-value").Click();
         popup.FindAll("li.e-list-item").First(i => i.TextContent.Contains("CalculateDiscount")).Click();
 
-        Assert.Contains("Discount(Number)", popup.Markup);
+        Assert.Contains("Discount(Decimal)", popup.Markup);
         Assert.Null(caller.MethodId); // nothing reaches the caller before Save
         popup.FindAll("button").Single(b => b.TextContent.Trim() == "Save").Click();
 

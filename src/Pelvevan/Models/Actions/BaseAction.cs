@@ -220,6 +220,7 @@ public abstract class BaseAction : IAction, INodeGraph
         {
             return;
         }
+        DeclareVariables();
         IncomingVariableMeta = incoming ?? new List<ActionVariableMeta>();
         IncomingCascadedVariablesMeta = cascaded ?? new List<ActionVariableMeta>();
         IncomingIndexVariablesMeta = index ?? new List<ActionVariableMeta>();
@@ -245,6 +246,14 @@ public abstract class BaseAction : IAction, INodeGraph
             }
             exit++;
         }
+    }
+
+    /// <summary>
+    /// Brings the outgoing variables the action's own settings define up to date before they are
+    /// passed on (a Set Variable step's items).
+    /// </summary>
+    protected virtual void DeclareVariables()
+    {
     }
 
     /// <summary>

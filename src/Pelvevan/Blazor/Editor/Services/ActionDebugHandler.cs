@@ -241,7 +241,9 @@ namespace Pelvevan.Blazor.Editor.Services
                             case ActionVariableTypes.NotDefined:
                             case ActionVariableTypes.CalculatedValue:
                             case ActionVariableTypes.Text:
+                            case ActionVariableTypes.String:
                             case ActionVariableTypes.Number:
+                            case ActionVariableTypes.Integer:
                             case ActionVariableTypes.Decimal:
                             case ActionVariableTypes.Boolean:
                             case ActionVariableTypes.Date:

@@ -110,8 +110,9 @@ internal static class ActionVariableResolver
 
     /// <summary>
     /// The parameter's value as an object: a Variable parameter gives the variable's value as it
-    /// is (an entity record, a list, a number ...); a text that is exactly one reference gives the
-    /// referenced value; any other text gives the text with its references replaced.
+    /// is (an entity record, a list, a number ...); a text that is exactly one reference or a
+    /// variable's ID gives the referenced value; any other text gives the text with its references
+    /// replaced.
     /// </summary>
     public static object GetValue(PelvevanParameter parameter, IAction action)
     {
@@ -141,7 +142,9 @@ internal static class ActionVariableResolver
                 // A property of the entity a condition runs against; the caller reads it.
                 return parameter.Value;
             default:
-                return Resolve(parameter.Value, action);
+                // The editors' variable lists write the picked variable's ID as the value.
+                var picked = FindById(action, parameter.Value);
+                return picked != null ? picked.Variable : Resolve(parameter.Value, action);
         }
     }
 
