@@ -689,15 +689,12 @@ public class ActionHandler
 
             if (loop.Action != null)
             {
-                var result = await RunChain(loop.Action, new List<ActionVariable>(variables), new List<ActionVariable>(loop.OutgoingIndexVariables));
-                TakeChanges(variables, result.Variables);
-                bool mine = string.IsNullOrEmpty(result.LoopTarget) || result.LoopTarget == loop.ActionId;
-                if (result.Kind is FlowKind.Return or FlowKind.Stop
-                    || (result.Kind is FlowKind.Break or FlowKind.Continue && !mine))
+                var (leave, breaks) = await RunRound(loop, variables, loop.OutgoingIndexVariables);
+                if (leave != null)
                 {
-                    return result;
+                    return leave;
                 }
-                if (result.Kind == FlowKind.Break)
+                if (breaks)
                 {
                     break;
                 }
@@ -709,6 +706,24 @@ public class ActionHandler
 
         loop.OutgoingCascadedVariables = variables;
         return new FlowResult { Kind = FlowKind.Next, Next = loop.SecondAction, Variables = variables, IndexVariables = incomingIndex };
+    }
+
+    /// <summary>
+    /// Runs one round of a loop's steps and takes the changed variables. Leave is the result that
+    /// ends the run of the loop (a Return, a Stop, or a Break or Continue aimed at an outer loop);
+    /// Breaks tells that a Break of this loop ends it.
+    /// </summary>
+    private async Task<(FlowResult Leave, bool Breaks)> RunRound(IAction loop, List<ActionVariable> variables, List<ActionVariable> index)
+    {
+        var result = await RunChain(loop.Action, new List<ActionVariable>(variables), new List<ActionVariable>(index));
+        TakeChanges(variables, result.Variables);
+        bool mine = string.IsNullOrEmpty(result.LoopTarget) || result.LoopTarget == loop.ActionId;
+        if (result.Kind is FlowKind.Return or FlowKind.Stop
+            || (result.Kind is FlowKind.Break or FlowKind.Continue && !mine))
+        {
+            return (result, false);
+        }
+        return (null, result.Kind == FlowKind.Break);
     }
 
     /// <summary>
@@ -728,15 +743,12 @@ public class ActionHandler
             }
             if (whileLoop.Action != null)
             {
-                var result = await RunChain(whileLoop.Action, new List<ActionVariable>(variables), new List<ActionVariable>(index));
-                TakeChanges(variables, result.Variables);
-                bool mine = string.IsNullOrEmpty(result.LoopTarget) || result.LoopTarget == whileLoop.ActionId;
-                if (result.Kind is FlowKind.Return or FlowKind.Stop
-                    || (result.Kind is FlowKind.Break or FlowKind.Continue && !mine))
+                var (leave, breaks) = await RunRound(whileLoop, variables, index);
+                if (leave != null)
                 {
-                    return result;
+                    return leave;
                 }
-                if (result.Kind == FlowKind.Break)
+                if (breaks)
                 {
                     break;
                 }
