@@ -33,6 +33,9 @@ public abstract class EditorTestBase : BunitContext
         Services.AddSingleton<IConfiguration>(configuration);
         Services.AddPelvevanEditor(configuration);
         JSInterop.Mode = JSRuntimeMode.Loose;
+        // Renders that wait on the dialog service or the runtime can take longer than bunit's
+        // one second while the test classes run side by side.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         Solution = Services.GetRequiredService<ISolutionService>().GetSolution("sample");
     }
 
