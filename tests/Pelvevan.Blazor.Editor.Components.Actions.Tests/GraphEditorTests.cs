@@ -68,6 +68,23 @@ public class GraphEditorTests : EditorTestBase
     }
 
     [Fact]
+    public void While_linking_a_steps_exit_the_steps_above_it_in_its_chain_offer_no_input()
+    {
+        var graph = OpenGraph(LoadAction("GreetCustomer"));
+        var upper = AddFromPalette(graph, "ToastAction");
+        var lower = AddFromPalette(graph, "ToastAction");
+        var other = AddFromPalette(graph, "ToastAction");
+        Node(graph, lower).QuerySelector(".handler-bar.input").TriggerEvent("ondragstart", new DragEventArgs());
+        Node(graph, upper).TriggerEvent("ondrop", new DragEventArgs());
+        Assert.Same(lower, upper.Action);
+
+        Node(graph, lower).QuerySelector(".handler-bar.output").TriggerEvent("ondragstart", new DragEventArgs());
+
+        Assert.Null(Node(graph, upper).QuerySelector(".handler-bar.input"));
+        Assert.NotNull(Node(graph, other).QuerySelector(".handler-bar.input"));
+    }
+
+    [Fact]
     public void Deleting_a_step_whose_variable_is_used_is_refused_with_its_uses()
     {
         var greet = LoadAction("GreetCustomer");
