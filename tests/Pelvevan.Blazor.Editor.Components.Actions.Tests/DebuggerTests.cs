@@ -1,9 +1,11 @@
+using System.Data;
 using AngleSharp.Dom;
 using Pelvevan.Blazor.Editor.Components.Actions.NodeGraph;
 using Pelvevan.BusinessEntities;
 using Pelvevan.Core;
 using Pelvevan.Core.BusinessControllers.Actions;
 using Pelvevan.Models.Actions;
+using Pelvevan.Models.PelvevanModels;
 using Pelvevan.Services;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
@@ -156,5 +158,34 @@ public class DebuggerTests : EditorTestBase
         Assert.False(debugger.ActionRunning);
         Assert.Equal("ComputeDiscount", debugger.DebuggingAction.Name);
         Assert.Empty(debugger.DebuggingAction.Action!.IncomingCascadedVariables); // the Return step never ran
+    }
+
+    private async Task<MethodAction> RunCitiesOfCountry(string country, Action<GetLookupAction> setUp = null)
+    {
+        var method = (MethodAction)LoadAction("CitiesOfCountry");
+        setUp?.Invoke((GetLookupAction)method.Action!);
+        await GetService<IActionService>().GetNewActionHandler(Guid.NewGuid()).RunMethodAction(Solution, method,
+            new List<ActionVariable> { new(method, "Country", country, ActionVariableTypes.String) });
+        return method;
+    }
+
+    [Fact]
+    public async Task Get_Lookup_gives_the_cities_of_the_country_skipped_as_its_pagination_says()
+    {
+        var method = await RunCitiesOfCountry("United Kingdom",
+            lookup => lookup.SkipParameter = new PelvevanParameter { Value = "1", ParameterType = PelvevanParameterType.Integer });
+
+        var cities = (DataTable)method.Action!.LocalVariables.Single(v => v.Name == "Cities").Variable;
+        Assert.Equal(new object[] { "Manchester" }, cities.Rows.Cast<DataRow>().Select(r => r["City"]));
+    }
+
+    [Fact]
+    public async Task The_Json_parser_reads_the_first_city_and_the_count_of_the_lookup_rows()
+    {
+        var method = await RunCitiesOfCountry("France");
+
+        var parsed = method.Action!.Action!.LocalVariables;
+        Assert.Contains(parsed, v => v.Name == "FirstCity" && Equals(v.Variable, "Paris"));
+        Assert.Contains(parsed, v => v.Name == "CityCount" && Convert.ToDecimal(v.Variable) == 2m);
     }
 }

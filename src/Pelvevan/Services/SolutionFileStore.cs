@@ -10,7 +10,8 @@ namespace Pelvevan.Services;
 /// <summary>
 /// The data folder: one JSON file per solution (Solutions/{solution id}.json) with the parts
 /// "Solution", "Configurations", "BusinessEntities", "Controllers", "Lookups" and "Dashboards";
-/// business entity records in Records/{business entity}.json; submitted flows in ActionFlows/.
+/// business entity records in Records/{business entity}.json; the rows of a lookup in
+/// Lookups/{lookup name}.json; submitted flows in ActionFlows/.
 /// All services read and write the files through this class, one at a time.
 /// </summary>
 public class SolutionFileStore
@@ -37,6 +38,7 @@ public class SolutionFileStore
 
     public string SolutionsFolder => Path.Combine(DataFolder, "Solutions");
     public string RecordsFolder => Path.Combine(DataFolder, "Records");
+    public string LookupsFolder => Path.Combine(DataFolder, "Lookups");
     public string ActionFlowsFolder => Path.Combine(DataFolder, "ActionFlows");
 
     /// <summary>

@@ -1,15 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
 using Pelvevan.Application;
 using Pelvevan.BusinessControllers;
 using Pelvevan.BusinessEntities;
 using Pelvevan.Models.Actions;
 using Pelvevan.Models.PelvevanModels;
 using Pelvevan.Services;
+using Pelvevan.Services.EditorServices;
 
 namespace Pelvevan.Core.BusinessControllers.Actions;
 
@@ -263,6 +267,12 @@ public class ActionHandler
             case DeleteEntityListAction deleteList:
                 RunDeleteEntityList(deleteList);
                 return Next(deleteList, deleteList.Action);
+            case GetLookupAction getLookup:
+                RunGetLookup(getLookup);
+                return Next(getLookup, getLookup.Action);
+            case DataParserAction parser:
+                RunDataParser(parser);
+                return Next(parser, parser.Action);
         }
 
         var note = OutsideStepStandIn.Note(action);
@@ -543,6 +553,7 @@ public class ActionHandler
         int or long or short or byte => ActionVariableTypes.Integer,
         decimal or double or float => ActionVariableTypes.Decimal,
         DateTime => ActionVariableTypes.DateTime,
+        DataTable => ActionVariableTypes.DataTable,
         IBusinessEntity or PelvevanBusinessEntity => ActionVariableTypes.BusinessEntity,
         PelvevanBusinessEntityList => ActionVariableTypes.BusinessEntityList,
         List<string> => ActionVariableTypes.StringList,
@@ -1074,14 +1085,18 @@ public class ActionHandler
         var selected = records.Read(entityName)
             .Where(r => where == null || ConstraintEvaluator.EvaluateGroup(where, action, r))
             .ToList();
-        int skipCount = Count(skipParameter, action, skip);
+        return Page(selected, action, skip, skipParameter, take, takeParameter).ToList();
+    }
+
+    /// <summary>
+    /// The items skipped and limited as the step says (a Take of 0 takes all); a parameter without
+    /// a value gives way to the plain number.
+    /// </summary>
+    private static IEnumerable<T> Page<T>(IEnumerable<T> items, IAction action, int skip, PelvevanParameter skipParameter, int take, PelvevanParameter takeParameter)
+    {
         int takeCount = Count(takeParameter, action, take);
-        IEnumerable<BusinessEntityData> result = selected.Skip(Math.Max(0, skipCount));
-        if (takeCount > 0)
-        {
-            result = result.Take(takeCount);
-        }
-        return result.ToList();
+        items = items.Skip(Math.Max(0, Count(skipParameter, action, skip)));
+        return takeCount > 0 ? items.Take(takeCount) : items;
     }
 
     private static int Count(PelvevanParameter parameter, IAction action, int fallback)
@@ -1210,6 +1225,74 @@ public class ActionHandler
         var selected = Select(action, entityName, action.WhereConstraints, action.Skip, action.SkipParameter, action.Take, action.TakeParameter);
         int removed = records.Delete(entityName, selected.Select(r => r.KeyProperty?.ValueToString));
         AddNote(action, $"{removed} record(s) of {entityName} deleted.");
+    }
+
+    #endregion
+
+    #region Lookup and parser steps
+
+    /// <summary>
+    /// The rows of the lookup (Lookups/{lookup name}.json in the data folder, each row an object of
+    /// column values) that meet the step's condition, skipped and limited as the step says, as a
+    /// data table with the lookup's columns. The step's outputs get the table (a text or JSON
+    /// output its JSON); without outputs it shows as a variable named after the lookup.
+    /// </summary>
+    private void RunGetLookup(GetLookupAction action)
+    {
+        var lookup = serviceProvider.GetRequiredService<ILookupEditService>().GetLookup(solution, action.TargetName)
+            ?? throw new InvalidOperationException($"The lookup '{action.TargetName}' is not in the solution.");
+        var store = serviceProvider.GetRequiredService<SolutionFileStore>();
+        var table = new DataTable(lookup.Name);
+        foreach (var column in lookup.Columns)
+        {
+            table.Columns.Add(column.Name, typeof(object));
+        }
+        var rows = new List<DataRow>();
+        foreach (var values in store.ReadList<Dictionary<string, object>>(Path.Combine(store.LookupsFolder, lookup.Name + ".json")) ?? new List<Dictionary<string, object>>())
+        {
+            var row = table.NewRow();
+            foreach (var column in lookup.Columns)
+            {
+                row[column.Name] = (values.TryGetValue(column.Name, out var value) ? FieldValue(value, column.DataType) : null) ?? DBNull.Value;
+            }
+            if (ConstraintEvaluator.EvaluateGroup(action.Constraints, action, null, row, true))
+            {
+                rows.Add(row);
+            }
+        }
+        foreach (var row in Page(rows, action, action.Skip, action.SkipParameter, action.Take, action.TakeParameter))
+        {
+            table.Rows.Add(row);
+        }
+
+        var metas = OwnOutputs(action).Where(m => !IsActionInfoOutput(m)).ToList();
+        if (metas.Count == 0)
+        {
+            SetOutput(action, new ActionVariableMeta(action) { Name = lookup.Name, Type = ActionVariableTypes.DataTable }, table);
+        }
+        foreach (var meta in metas)
+        {
+            SetOutput(action, meta, meta.Type is ActionVariableTypes.Json or ActionVariableTypes.Text or ActionVariableTypes.String
+                ? JsonConvert.SerializeObject(table) : table);
+        }
+    }
+
+    /// <summary>
+    /// Parses the step's input into each of its outputs (named by Value for a DataTable input,
+    /// else by Name).
+    /// </summary>
+    private static void RunDataParser(DataParserAction action)
+    {
+        var input = ActionVariableResolver.GetValue(action.InputParameter, action);
+        if (action.InputParameter != null)
+        {
+            action.InputParameter.Result = input;
+        }
+        foreach (var parameter in action.ParseParameters ?? new List<ParserParameter>())
+        {
+            var value = DataParserRunner.Parse(action, parameter, input, out var type);
+            SetNamedOutput(action, action.InputType == DataParserInputTypes.DataTable ? parameter.Value : parameter.Name, value, type);
+        }
     }
 
     #endregion

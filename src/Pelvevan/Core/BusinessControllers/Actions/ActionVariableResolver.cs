@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -14,7 +15,7 @@ namespace Pelvevan.Core.BusinessControllers.Actions;
 /// Finds the variables an action holds while it runs and works out parameter values from them.
 /// A variable is named by its ID or by its reference name: "Parameter:x", "Cascaded:x",
 /// "Index:x" or plain "x", optionally followed by ".member" (a field of an entity record, a key
-/// of a dictionary or a property of an object).
+/// of a dictionary, a column of a data row or a property of an object).
 /// </summary>
 internal static class ActionVariableResolver
 {
@@ -214,6 +215,7 @@ internal static class ActionVariableResolver
                 PelvevanBusinessEntity entity => GetMember(entity.Data, name),
                 IBusinessEntity record => GetField(record, name)?.Value,
                 IDictionary dictionary => dictionary.Contains(name) ? dictionary[name] : null,
+                DataRow row => row.Table.Columns.Contains(name) ? row[name] : null,
                 _ => value.GetType().GetProperty(name)?.GetValue(value)
             };
         }

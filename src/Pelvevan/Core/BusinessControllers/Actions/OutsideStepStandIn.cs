@@ -8,8 +8,7 @@ namespace Pelvevan.Core.BusinessControllers.Actions;
 /// (ConvertorAction), exporting through a template (ExportAction), downloading (DownloadAction),
 /// loading and saving files (LoadFileAction, SaveFileAction), navigating and reloading the page
 /// (NavigationAction, ReloadAction, RefreshAction), showing a toast, an alert, a confirmation or
-/// a loading indicator (ToastAction, AlertAction, ConfirmAction, LoadingAction), querying a lookup
-/// of the database (GetLookupAction) and parsing data (DataParserAction). Such a step passes
+/// a loading indicator (ToastAction, AlertAction, ConfirmAction, LoadingAction). Such a step passes
 /// without effect: a confirmation takes its Confirm exit, the step's own variables are passed on
 /// without a value, and the run records a note on the step (a local variable the debugger shows).
 /// </summary>
@@ -38,8 +37,6 @@ internal static class OutsideStepStandIn
             ConfirmAction => "showing the confirmation (the Confirm exit is taken)",
             AlertAction => "showing the alert",
             LoadingAction => "showing the loading indicator",
-            GetLookupAction => "querying the lookup",
-            DataParserAction => "parsing the data",
             _ => null
         };
         return effect == null ? null : $"Not run in the debugger: {effect}. The step passes without effect.";
