@@ -4,6 +4,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Pelvevan.Blazor.Editor.Services;
 using Pelvevan.Models.Actions;
@@ -167,6 +168,8 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodCallerActions
                 // Inputs are reloaded before the parent is notified or the component re-renders,
                 // so both see the new contract.
                 MethodCallerContractSynchronizer.ReloadInputs(MethodCallerAction, methodAction);
+                // The caller takes copies of the method's return variables and passes them on.
+                MethodCallerAction.ReturnParameters = JsonConvert.DeserializeObject<List<ActionVariableMeta>>(JsonConvert.SerializeObject(methodAction.ReturnVariablesMeta));
 
                 // A base method caller hands the re-render over to the parent through the
                 // callback, while a normal caller refreshes itself.

@@ -29,6 +29,15 @@ public class MethodCallerAction : BaseAction, ISetupDepandantAction
     /// </summary>
     public bool PostSetupBreakpoint { get; set; }
 
+    /// <summary>
+    /// The method's return values reach the next steps as the caller's outgoing variables.
+    /// </summary>
+    protected override void DeclareVariables()
+    {
+        OutgoingVariablesMeta.Clear();
+        OutgoingVariablesMeta.AddRange(ReturnParameters ?? new List<ActionVariableMeta>());
+    }
+
     protected override void ValidateAction(List<Error> errors)
     {
         if (string.IsNullOrWhiteSpace(MethodId))
