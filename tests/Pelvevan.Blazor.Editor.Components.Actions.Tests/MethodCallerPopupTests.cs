@@ -14,11 +14,12 @@ public class MethodCallerPopupTests : EditorTestBase
     private IAction LoadAction(string name) =>
         GetService<ISolutionService>().GetSolutionConfigurations(Solution).Actions.Single(a => a.Name == name);
 
-    private IRenderedComponent<MethodCallerActionPopupComponent> OpenPopup(MethodCallerAction caller, List<MethodAction> selected)
+    private IRenderedComponent<MethodCallerActionPopupComponent> OpenPopup(MethodCallerAction caller, List<MethodAction> selected, List<ActionVariableTypes?> returnTypes = null)
     {
         var popup = RenderInSolution<MethodCallerActionPopupComponent>(p => p
             .Add(x => x.MethodCallerAction, caller)
-            .Add(x => x.ReturnAllVariables, true)
+            .Add(x => x.ReturnAllVariables, returnTypes == null)
+            .Add(x => x.ReturnTypes, returnTypes)
             .Add(x => x.OnMethodActionSelect, EventCallback.Factory.Create<MethodAction>(this, selected.Add))
             .Add(x => x.EditorContent, (RenderFragment<MethodCallerEditorContext>)(context => content =>
             {
@@ -76,5 +77,27 @@ public class MethodCallerPopupTests : EditorTestBase
 
         Assert.Equal(reload ? new[] { "Total", "Rate" } : new[] { "Total" }, caller.RequiredParameters.Select(p => p.Name));
         Assert.Equal("100", caller.RequiredParameters[0].Parameter.Value); // the kept input keeps its value
+    }
+
+    [Fact]
+    public void A_boolean_method_with_a_required_input_saves_once_the_input_has_a_value()
+    {
+        var solutions = GetService<ISolutionService>();
+        var configurations = solutions.GetSolutionConfigurations(Solution);
+        var method = configurations.Actions.OfType<MethodAction>().Single(a => a.Name == "IsPreferredCustomer");
+        method.RequiredIncomingVariablesMeta.Add(new ActionVariableMeta(method) { Name = "CustomerName", Type = ActionVariableTypes.String, IsRequired = true });
+        solutions.SaveSolutionConfigurations(Solution, configurations);
+        var caller = new MethodCallerAction();
+        var popup = OpenPopup(caller, new List<MethodAction>(), new() { ActionVariableTypes.Boolean });
+
+        popup.Find("button.e-ddl-value").Click();
+        popup.FindAll("li.e-list-item").First(i => i.TextContent.Contains("IsPreferredCustomer")).Click();
+        popup.Find("td input.form-control").Change("Ann");
+        var save = popup.FindAll("button").Single(b => b.TextContent.Trim() == "Save");
+        Assert.False(save.HasAttribute("disabled"));
+        save.Click();
+
+        Assert.Equal(method.ActionId, caller.MethodId);
+        Assert.Equal("Ann", caller.RequiredParameters.Single().Parameter.Value);
     }
 }

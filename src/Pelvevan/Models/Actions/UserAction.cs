@@ -62,10 +62,6 @@ public class UserAction : BaseAction, IStartingAction, ICancelOnErrorAction
         {
             AddError(result.Errors, ErrorType.Error, $"{label}: mark one Boolean return value as main value.");
         }
-        if (caller.RequiredParameters != null && caller.RequiredParameters.Any(p => p.IsRequired && IsEmpty(p.Parameter)))
-        {
-            AddError(result.Errors, ErrorType.Error, $"{label}: a required input of the method has no value.");
-        }
         if (result.Errors.Any(e => e.ErrorType is ErrorType.Error or ErrorType.Critical))
         {
             result.Result = PelvevanActionResult.PelvevanActionsResults.Failed;
