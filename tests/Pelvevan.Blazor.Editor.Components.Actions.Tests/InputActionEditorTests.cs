@@ -1,4 +1,5 @@
 using AngleSharp.Dom;
+using Microsoft.AspNetCore.Components.Web;
 using Pelvevan.Blazor.Editor.Data;
 using Pelvevan.Models.Actions;
 using Pelvevan.Services;
@@ -105,6 +106,29 @@ public class InputActionEditorTests : EditorTestBase
         PickType(popup, "Text");
         PickType(popup, "Tags");
         Assert.Contains("Source Type", popup.Find(".new-input-action").TextContent);
+        SaveParameter(popup);
+
+        var settings = Assert.IsType<SourceBaseSettings>(Assert.Single(input.InputParameters).InputSettings);
+        Assert.Equal(new Dictionary<string, string> { ["r"] = "Red", ["g"] = "Green" }, settings.OptionsList);
+    }
+
+    [Fact]
+    public void Custom_options_typed_key_by_key_are_kept()
+    {
+        var input = new InputAction { Name = "AskColour" };
+        var popup = OpenPopup(input);
+        popup.FindAll("button").First(b => b.TextContent.Contains("Add Input Parameter")).Click();
+        popup.Find(".new-input-action input.e-textbox").Change("Colour");
+        PickType(popup, "DropDown");
+        popup.Find(".new-input-action button:has(.fa-plus)").Click();
+        popup.Find(".new-input-action button:has(.fa-plus)").Click();
+
+        string[] typed = { "r", "Red", "g", "Green" };
+        for (var i = 0; i < typed.Length; i++)
+        {
+            popup.FindAll(".new-input-action .col-4 input")[i].KeyDown(new KeyboardEventArgs { Key = typed[i] });
+            popup.FindAll(".new-input-action .col-4 input")[i].Change(typed[i]);
+        }
         SaveParameter(popup);
 
         var settings = Assert.IsType<SourceBaseSettings>(Assert.Single(input.InputParameters).InputSettings);
