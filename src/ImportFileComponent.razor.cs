@@ -86,8 +86,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions
         }
 
         /// <summary>
-        /// JsonFiles gathers the JSON of every selected file and is converted once after the loop;
-        /// FillAllActionModel drops actions whose id repeats.
+        /// JsonFiles keeps growing across selected files and is converted again after each one, so
+        /// actions from earlier files are added to importedActionList more than once;
+        /// FillAllActionModel removes those repeats by id.
         /// </summary>
         private void PreImport()
         {
@@ -98,10 +99,10 @@ namespace Pelvevan.Blazor.Editor.Components.Actions
                 if (file.IsSelected)
                 {
                     JsonFiles.AddRange(actionService.ExtractJsonFiles(Path.Combine(downloadPath, file.FileName)));
+                    importedActionList.AddRange(actionService.ConvertJsonFilesToAction(JsonFiles));
+                    FillAllActionModel();
                 }
             }
-            importedActionList.AddRange(actionService.ConvertJsonFilesToAction(JsonFiles));
-            FillAllActionModel();
             // With no file selected the action list is empty and page two shows only its buttons.
             dialogPage = 2;
 

@@ -122,9 +122,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug
                         if (!string.IsNullOrEmpty(gea.TargetName))
                         {
                             // The where constraint tab for a single entity fetch only appears when
-                            // a target is named and it is fetched by constraint; a fetch by
-                            // identifier gets no constraint tab.
-                            if (gea.TargetType == TargetType.Constraint)
+                            // a target is named and that target is a database; any other target
+                            // type gets no constraint tab.
+                            if (gea.TargetType == TargetType.Database)
                             {
                                 AddTab(items, 8, "Where Constraint", WhereConstraintContent(gea.WhereConstraints, true));
                             }

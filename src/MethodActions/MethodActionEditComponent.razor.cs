@@ -1212,7 +1212,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodActions
             // refer to an input. For an input "x", both "Parameter:x" and members such as
             // "Parameter:x.Id" are dropped, but "Parameter:xy" is kept.
             return actionEditService
-                .GetSuggestions(Solution, MethodAction, null)
+                .GetSuggestions(Solution, MethodAction)
                 .Where(suggestion => !inputNames.Any(name =>
                     string.Equals(suggestion.Name, $"Parameter:{name}", StringComparison.Ordinal) ||
                     suggestion.Name.StartsWith($"Parameter:{name}.", StringComparison.Ordinal)))

@@ -56,7 +56,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodActions
                     builder.OpenElement(14, "div");
                     builder.AddContent(15, "Use in ");
                     builder.OpenElement(16, "b");
-                    builder.AddContent(17, dashBoard.LayoutName);
+                    // Content is the dashboard object itself, so the shown text comes from its
+                    // ToString.
+                    builder.AddContent(17, dashBoard);
                     builder.CloseElement();
                     builder.CloseElement();
                     RenderGoToLink(builder, 19, "Go to " + dashBoard.LayoutName + " Action", () => GoToDashboard(dashBoard.Id));

@@ -59,6 +59,7 @@ public class MethodSelectionDropdownListComponent : PelvevanSolutionComponentBas
             builder.AddComponentParameter(1, "Enabled", Enable);
             builder.AddComponentParameter(2, "Width", "1000px");
             builder.AddComponentParameter(3, "AllowFiltering", true);
+            builder.AddComponentParameter(4, "fil", true);
             builder.AddComponentParameter(5, "DataSource", (IEnumerable<MethodAction>)MethodActions);
             builder.AddComponentParameter(6, "CssClass", "action-method-selector");
             builder.AddComponentParameter(7, "Placeholder", PlaceHolder);

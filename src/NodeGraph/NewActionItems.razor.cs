@@ -555,7 +555,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
                 dialog.AddComponentParameter(2, "Content", (RenderFragment)AddDebugParameters);
                 dialog.CloseComponent();
                 dialog.OpenComponent<DialogEvents>(3);
-                dialog.AddComponentParameter(4, "OnClose", EventCallback.Factory.Create<BeforeCloseEventArgs>(this, () => showDebugPopup = false));
+                // This handler clears saveAsPopup, not showDebugPopup. The debug dialog's own
+                // visibility is reset through VisibleChanged above.
+                dialog.AddComponentParameter(4, "OnClose", EventCallback.Factory.Create<BeforeCloseEventArgs>(this, () => saveAsPopup = false));
                 dialog.CloseComponent();
             }));
             builder.CloseComponent();

@@ -522,14 +522,6 @@ public class NodeGraphComponent : PelvevanSolutionComponentBase, IDisposable
                 jsRunTime.InvokeVoidAsync("DrawLine", this.NodeGraph.Id, ccac.Id, "OutputSecond");
             }
         }
-        if (NodeGraph is ITripleExitAction tExitAction)
-        {
-            if(tExitAction.ThirdAction != null)
-            {
-                var tcac = tExitAction.ThirdAction as INodeGraph;
-                jsRunTime.InvokeVoidAsync("DrawLine", this.NodeGraph.Id, tcac.Id, "OutputThird");
-            }
-        }
         this.NodeGraph.NeedsLineDrawing = false;
     }
 

@@ -6,5 +6,6 @@ namespace Pelvevan.Models.Actions;
 public enum TargetType
 {
     Identifier,
-    Constraint
+    Constraint,
+    Database
 }

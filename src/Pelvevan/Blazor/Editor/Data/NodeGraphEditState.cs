@@ -303,7 +303,7 @@ namespace Pelvevan.Blazor.Editor.Data
             await jsRunTime.InvokeVoidAsync("removeLine", Parent.Id, child.Id);
             IAction action = Parent as IAction;
             IAction childAction = child as IAction;
-            // Each link is cleared only if it points to this child. A child that is not linked
+            // Either link is cleared only if it points to this child. A child that is not linked
             // leaves the model unchanged, although its line is still removed.
             if (childAction == action.Action)
             {
@@ -314,13 +314,6 @@ namespace Pelvevan.Blazor.Editor.Data
                 if (childAction == doubleExitAction.SecondAction)
                 {
                     doubleExitAction.SecondAction = null;
-                }
-            }
-            if (action is ITripleExitAction tripleExitAction)
-            {
-                if (childAction == tripleExitAction.ThirdAction)
-                {
-                    tripleExitAction.ThirdAction = null;
                 }
             }
             RefreshPassOnVariables();
