@@ -1,44 +1,12 @@
-using System.Collections.Generic;
-using System.Linq;
-using Pelvevan.Core;
-using Pelvevan.Models.EditModel.CopyAction;
-using Pelvevan.Models.PelvevanModels;
-
 namespace Pelvevan.Models.Actions;
 
 /// <summary>
 /// Reads the business-entity records that meet the where constraints, a page (Skip/Take) at a time.
 /// </summary>
-public class GetEntityListAction : BaseAction, IEntityAction, IActionWhereConstraints
+public class GetEntityListAction : EntityListAction
 {
     public GetEntityListAction()
     {
         DisplayName = "Get Entities List";
-    }
-
-    public string TargetName { get; set; }
-    public bool SuppressNotification { get; set; }
-    public bool SuppressError { get; set; }
-    public ConstraintsEditModel WhereConstraints { get; set; } = new();
-    public int Skip { get; set; }
-    public int Take { get; set; }
-    public PelvevanParameter SkipParameter { get; set; } = new();
-    public PelvevanParameter TakeParameter { get; set; } = new();
-
-    protected override void ValidateAction(List<Error> errors)
-    {
-        if (string.IsNullOrWhiteSpace(TargetName))
-        {
-            AddError(errors, ErrorType.Error, "No business entity is selected.");
-        }
-
-        if (WhereConstraints?.Constraint == null || WhereConstraints.Constraint.Count == 0)
-        {
-            AddError(errors, ErrorType.Warning, "No where constraint is set; the action works on all records.");
-        }
-        else if (WhereConstraints.Constraint.Any(c => string.IsNullOrWhiteSpace(c.PropertyName)))
-        {
-            AddError(errors, ErrorType.Error, "A where constraint has no property.");
-        }
     }
 }

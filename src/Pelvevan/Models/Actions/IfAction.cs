@@ -1,46 +1,19 @@
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Linq;
 using Newtonsoft.Json;
-using Pelvevan.Core;
-using Pelvevan.Models.EditModel.CopyAction;
 
 namespace Pelvevan.Models.Actions;
 
 /// <summary>
 /// Goes on with Action when one OR group of conditions holds, else with SecondAction.
 /// </summary>
-public class IfAction : BaseAction, IDoubleExitAction, IActionOrConstraints
+public class IfAction : ConditionsAction
 {
     public IfAction()
     {
         DisplayName = "If";
     }
 
-    public ObservableCollection<ConstraintsEditModel> OrConstraint { get; set; } = new();
-
-    private IAction secondAction;
-
-    public IAction SecondAction
-    {
-        get => secondAction;
-        set => SetExit(ref secondAction, value);
-    }
-
     [JsonIgnore]
-    public string FirstActionLabel => "True";
+    public override string FirstActionLabel => "True";
     [JsonIgnore]
-    public string SecondActionLabel => "False";
-
-    protected override void ValidateAction(List<Error> errors)
-    {
-        if (OrConstraint == null || OrConstraint.Count == 0 || OrConstraint.All(g => g.Constraint == null || g.Constraint.Count == 0))
-        {
-            AddError(errors, ErrorType.Error, "No condition is set.");
-        }
-        else if (OrConstraint.Any(g => g.Constraint != null && g.Constraint.Any(c => string.IsNullOrWhiteSpace(c.PropertyName) && IsEmpty(c.PropertyParameter))))
-        {
-            AddError(errors, ErrorType.Error, "A condition has no left side.");
-        }
-    }
+    public override string SecondActionLabel => "False";
 }

@@ -140,17 +140,10 @@ internal class EntityRecordStore
         if (sample != null)
         {
             record.Configuration.CardTemplate = sample.Configuration?.CardTemplate;
-            foreach (var field in sample.Properties ?? new BusinessEntityProperties())
+            foreach (var field in ToData(sample, entityName).Properties)
             {
-                record.Properties.Add(new BusinessEntityProperty
-                {
-                    Name = field.Name,
-                    MappingPropertyName = field.MappingPropertyName,
-                    MappingDataType = field.MappingDataType,
-                    PrimaryKey = field.PrimaryKey,
-                    ReadOnly = field.ReadOnly,
-                    Required = field.Required
-                });
+                field.Value = field.LookUpValue = null;
+                record.Properties.Add(field);
             }
         }
         return record;
