@@ -67,13 +67,6 @@ namespace Syncfusion.Blazor
             return args[1];
         }
 
-        public static bool SameValue(object a, object b)
-        {
-            if (a == null || b == null) return a == null && b == null;
-            if (Equals(a, b)) return true;
-            return string.Equals(Text(a), Text(b), StringComparison.Ordinal);
-        }
-
         public static string Css(params string[] parts) => string.Join(" ", parts.Where(p => !string.IsNullOrWhiteSpace(p)));
     }
 }

@@ -20,7 +20,6 @@ namespace Syncfusion.Blazor.Calendars
         };
 
         public static string Format(object value) => AsDateTime(value)?.ToString("yyyy-MM-ddTHH:mm", Inv) ?? "";
-        public static string FormatDate(object value) => AsDateTime(value)?.ToString("yyyy-MM-dd", Inv) ?? "";
         public static string FormatTime(object value) => AsDateTime(value)?.ToString("HH:mm", Inv) ?? "";
 
         public static string Bound(DateTime value) =>

@@ -31,7 +31,6 @@ namespace Syncfusion.Blazor.DropDowns
 
         [Parameter] public EventCallback<SelectEventArgs<TItem>> OnValueSelect { get; set; }
         [Parameter] public EventCallback<RemoveEventArgs<TItem>> OnValueRemove { get; set; }
-        [Parameter] public EventCallback<MultiSelectChangeEventArgs<TValue>> ValueChange { get; set; }
 
         protected override void OnInitialized()
         {

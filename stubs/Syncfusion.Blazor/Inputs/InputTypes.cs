@@ -9,7 +9,6 @@ namespace Syncfusion.Blazor.Inputs
     public class InputEventArgs
     {
         public string Value { get; set; }
-        public string PreviousValue { get; set; }
     }
 
     /// <summary>The HTML type of an SfTextBox.</summary>
@@ -33,19 +32,16 @@ namespace Syncfusion.Blazor.Inputs
         public List<UploadFile> Files { get; set; } = new();
     }
 
-    /// <summary>One picked file: the browser file to read (File) and its description (FileInfo).</summary>
+    /// <summary>One picked file: the browser file to read (File).</summary>
     public class UploadFile
     {
         public IBrowserFile File { get; set; }
-        public FileInfo FileInfo { get; set; }
     }
 
-    /// <summary>Description of a picked file (name, size in bytes, content type).</summary>
+    /// <summary>Description of a picked file (name, and why it was left out).</summary>
     public class FileInfo
     {
         public string Name { get; set; }
-        public double Size { get; set; }
-        public string Type { get; set; }
         public string Status { get; set; }
     }
 }

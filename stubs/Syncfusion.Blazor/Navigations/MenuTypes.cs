@@ -6,9 +6,6 @@ namespace Syncfusion.Blazor.Navigations
     {
         public string Id { get; set; }
         public string Text { get; set; }
-        public string IconCss { get; set; }
-        public bool Disabled { get; set; }
-        public bool Separator { get; set; }
         public List<MenuItem> Items { get; set; }
     }
 
@@ -18,13 +15,9 @@ namespace Syncfusion.Blazor.Navigations
         public TItem Item { get; set; }
     }
 
-    /// <summary>A menu is opening (Cancel keeps it closed) or closing.</summary>
+    /// <summary>A menu is opening or closing.</summary>
     public class BeforeOpenCloseMenuEventArgs<TItem>
     {
-        public List<TItem> Items { get; set; }
-        public bool Cancel { get; set; }
-        public double Left { get; set; }
-        public double Top { get; set; }
     }
 
     /// <summary>How many accordion panels may be open at once.</summary>

@@ -9,16 +9,9 @@ namespace Syncfusion.Blazor.Navigations
     public class TabHeader : ComponentBase
     {
         [Parameter] public string Text { get; set; }
-        [Parameter] public string IconCss { get; set; }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            if (!string.IsNullOrEmpty(IconCss))
-            {
-                builder.OpenElement(0, "span");
-                builder.AddAttribute(1, "class", "e-tab-icon " + IconCss);
-                builder.CloseElement();
-            }
             builder.OpenElement(2, "span");
             builder.AddAttribute(3, "class", "e-tab-text");
             builder.AddContent(4, Text);

@@ -6,7 +6,6 @@ namespace Syncfusion.Blazor.Popups
     /// <summary>Raised when a dialog opens (DialogEvents.OnOpen).</summary>
     public class BeforeOpenEventArgs
     {
-        public bool Cancel { get; set; }
     }
 
     /// <summary>Raised when the user closes a dialog (DialogEvents.OnClose); Cancel keeps it open.</summary>

@@ -30,8 +30,6 @@ namespace Syncfusion.Blazor.RichTextEditor
     public class ToolbarItemModel
     {
         public ToolbarCommand Command { get; set; }
-        public string Name { get; set; }
-        public string TooltipText { get; set; }
     }
 
     /// <summary>How the toolbar wraps its tools.</summary>
