@@ -7,7 +7,7 @@ using Pelvevan.Services.EditorServices;
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
 /// <summary>
-/// Issue 10 job 6, entity and data family: each kind's settings editor as the edit popup
+/// Entity and data family: each kind's settings editor as the edit popup
 /// (ActionEditPopupComponent) picks it, changed like a user would, with the result read back from
 /// the action.
 /// </summary>
@@ -93,6 +93,7 @@ public class EntityDataEditorTests : EditorTestBase
     {
         var action = new GetLookupAction();
         var popup = OpenPopup(action);
+        Assert.Equal(new[] { "0", "0" }, popup.FindAll("input[type=number]").Select(i => i.GetAttribute("value")));
         var lookups = Select(popup, "Cities");
         lookups.Change(OptionValue(lookups, "Cities"));
 
@@ -117,6 +118,19 @@ public class EntityDataEditorTests : EditorTestBase
         Assert.Equal("Reports", action.FolderName);
         Assert.Equal("CustomerSummary.xslt", action.TemplateName);
         Assert.Equal(new[] { "Title", "Discount" }, action.TemplateParameters.Parameters.Select(p => p.Name));
+    }
+
+    [Fact]
+    public void Export_editor_names_each_row_of_an_html_template_by_its_placeholder()
+    {
+        var popup = OpenPopup(new ExportAction());
+        var folders = Select(popup, "Reports");
+        folders.Change(OptionValue(folders, "Reports"));
+        var files = Select(popup, "CustomerCard.html");
+        files.Change(OptionValue(files, "CustomerCard.html"));
+
+        Assert.Equal(new[] { "CustomerName", "Greeting", "Discount" },
+            popup.FindAll(".parameter-table select").Select(s => s.QuerySelector("option").TextContent));
     }
 
     [Fact]

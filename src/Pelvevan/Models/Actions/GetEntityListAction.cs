@@ -22,8 +22,8 @@ public class GetEntityListAction : BaseAction, IEntityAction, IActionWhereConstr
     public ConstraintsEditModel WhereConstraints { get; set; } = new();
     public int Skip { get; set; }
     public int Take { get; set; }
-    public PelvevanParameter SkipParameter { get; set; } = new();
-    public PelvevanParameter TakeParameter { get; set; } = new();
+    public PelvevanParameter SkipParameter { get; set; }
+    public PelvevanParameter TakeParameter { get; set; }
 
     protected override void ValidateAction(List<Error> errors)
     {

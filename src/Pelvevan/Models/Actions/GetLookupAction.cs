@@ -21,8 +21,8 @@ public class GetLookupAction : BaseAction, IEntityAction
     public ConstraintsEditModel Constraints { get; set; } = new();
     public int Skip { get; set; }
     public int Take { get; set; }
-    public PelvevanParameter SkipParameter { get; set; } = new();
-    public PelvevanParameter TakeParameter { get; set; } = new();
+    public PelvevanParameter SkipParameter { get; set; }
+    public PelvevanParameter TakeParameter { get; set; }
 
     protected override void ValidateAction(List<Error> errors)
     {

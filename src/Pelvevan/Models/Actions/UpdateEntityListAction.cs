@@ -23,8 +23,8 @@ public class UpdateEntityListAction : BaseAction, IEntityAction, IActionWhereCon
     public PelvevanParameters UpdateParameters { get; set; } = new();
     public int Skip { get; set; }
     public int Take { get; set; }
-    public PelvevanParameter SkipParameter { get; set; } = new();
-    public PelvevanParameter TakeParameter { get; set; } = new();
+    public PelvevanParameter SkipParameter { get; set; }
+    public PelvevanParameter TakeParameter { get; set; }
 
     protected override void ValidateAction(List<Error> errors)
     {
