@@ -6,7 +6,7 @@ using Pelvevan.Models.Actions;
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
 /// <summary>
-/// Job 6, flow and misc family: each editor opened through the action edit popup, as the graph
+/// Flow and misc family: each editor opened through the action edit popup, as the graph
 /// editor opens it, with the action placed after a user action.
 /// </summary>
 public class FlowEditorTests : EditorTestBase
@@ -133,6 +133,22 @@ public class FlowEditorTests : EditorTestBase
             i => Assert.IsType<SetArrayVariableOperator>(i));
         Assert.Contains("(Boolean)", popup.Find(".left-side").TextContent);
         Assert.Contains("(Array)", popup.Find(".left-side").TextContent);
+    }
+
+    [Fact]
+    public void SetVariable_text_operator_row_starts_as_replace_with_its_target_and_value()
+    {
+        var action = new SetVariableAction();
+        var popup = OpenEditor(action);
+        popup.FindAll("button").First(b => b.TextContent.Contains("Set Text Variable")).Click();
+        popup.FindAll("button").Last(b => b.InnerHtml.Contains("fa-plus")).Click();
+        popup.FindAll(".add-input input")[0].Change("a");
+        popup.FindAll(".add-input input")[1].Change("b");
+        popup.FindAll("button.btn-success").Last(b => b.TextContent.Trim() == "Set Variable").Click();
+
+        var op = Assert.Single(Assert.IsType<SetTextVariableItem>(Assert.Single(action.Items)).Operators);
+        Assert.Equal(SetTextVariableOperationsTypes.Replace, op.OperatorType);
+        Assert.Equal(new[] { "a", "b" }, op.AdditionalInputs.Select(i => i.Value));
     }
 
     [Theory]

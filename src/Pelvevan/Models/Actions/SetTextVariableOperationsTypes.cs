@@ -5,11 +5,8 @@ namespace Pelvevan.Models.Actions;
 /// </summary>
 public enum SetTextVariableOperationsTypes
 {
-    Append,
-    Prepend,
     Replace,
     Trim,
     ToUpper,
-    ToLower,
-    Substring
+    ToLower
 }

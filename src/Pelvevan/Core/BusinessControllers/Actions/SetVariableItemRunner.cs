@@ -68,12 +68,6 @@ internal static class SetVariableItemRunner
             var second = Operand(op.AdditionalInputs, 1, action);
             switch (op.OperatorType)
             {
-                case SetTextVariableOperationsTypes.Append:
-                    value += first;
-                    break;
-                case SetTextVariableOperationsTypes.Prepend:
-                    value = first + value;
-                    break;
                 case SetTextVariableOperationsTypes.Replace:
                     if (first.Length > 0)
                     {
@@ -88,11 +82,6 @@ internal static class SetVariableItemRunner
                     break;
                 case SetTextVariableOperationsTypes.ToLower:
                     value = value.ToLowerInvariant();
-                    break;
-                case SetTextVariableOperationsTypes.Substring:
-                    int start = ActionVariableResolver.TryNumber(first, out var s) ? (int)Math.Clamp(s, 0, value.Length) : 0;
-                    int length = ActionVariableResolver.TryNumber(second, out var l) ? (int)Math.Clamp(l, 0, value.Length - start) : value.Length - start;
-                    value = value.Substring(start, length);
                     break;
             }
         }
