@@ -8,7 +8,7 @@ using Syncfusion.Blazor.Popups;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
-/// <summary>Issue 10, job 1: the actions list (MainActionPage) as the app's actions page renders it.</summary>
+/// <summary>The actions list (MainActionPage) as the app's actions page renders it.</summary>
 public class ActionsListTests : EditorTestBase
 {
     /// <summary>A full re-render of the list reads the solution once per card: give it time on a busy machine.</summary>

@@ -8,7 +8,7 @@ using Pelvevan.Services;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
-/// <summary>Issue 10, job 9 (issue 8): the step debugger in the graph editor and the runtime under it.</summary>
+/// <summary>The step debugger in the graph editor and the runtime under it.</summary>
 public class DebuggerTests : EditorTestBase
 {
     private IAction LoadAction(string name) =>

@@ -5,7 +5,7 @@ using Pelvevan.Services;
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
 /// <summary>
-/// Issue 10, job 2: export selected actions to a .sab package and import from one, through the
+/// Export selected actions to a .sab package and import from one, through the
 /// Export and Import buttons of the actions list (MainActionPage).
 /// </summary>
 public class ExportImportTests : EditorTestBase

@@ -9,7 +9,7 @@ using Syncfusion.Blazor.Popups;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
-/// <summary>Issue 10, job 3: the graph editor as GraphEditorPage renders it.</summary>
+/// <summary>The graph editor as GraphEditorPage renders it.</summary>
 public class GraphEditorTests : EditorTestBase
 {
     private IAction LoadAction(string name) =>

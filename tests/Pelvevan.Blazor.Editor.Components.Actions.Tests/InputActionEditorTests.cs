@@ -6,7 +6,7 @@ using Pelvevan.Services;
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
 /// <summary>
-/// Job 6, input: the Input step's editor in the edit popup, its parameter dialog and settings.
+/// Input: the Input step's editor in the edit popup, its parameter dialog and settings.
 /// </summary>
 public class InputActionEditorTests : EditorTestBase
 {

@@ -8,7 +8,7 @@ using Syncfusion.Blazor.Popups;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
-/// <summary>Issue 10, job 11: the method caller popup with the caller editor, as UserActionEditComponent joins them.</summary>
+/// <summary>The method caller popup with the caller editor, as UserActionEditComponent joins them.</summary>
 public class MethodCallerPopupTests : EditorTestBase
 {
     private IAction LoadAction(string name) =>

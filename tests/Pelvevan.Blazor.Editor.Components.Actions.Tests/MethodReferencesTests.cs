@@ -8,7 +8,7 @@ using Pelvevan.Services;
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
 /// <summary>
-/// Issue 10, job 10: a method card's "N references" popup (MethodActionUsedByPopup) and the links of
+/// A method card's "N references" popup (MethodActionUsedByPopup) and the links of
 /// its list (MethodUsedByList).
 /// </summary>
 public class MethodReferencesTests : EditorTestBase

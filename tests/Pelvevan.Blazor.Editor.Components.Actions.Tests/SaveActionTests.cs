@@ -9,8 +9,8 @@ using Pelvevan.Services;
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
 /// <summary>
-/// Issue 10 job 4 (save, save as and cancel in the graph editor) and issue 6's done-check (an
-/// action saved in the graph editor is in the data file and is read back after a restart).
+/// Save, save as and cancel in the graph editor, and an action saved in the graph editor is in
+/// the data file and is read back after a restart.
 /// </summary>
 public class SaveActionTests : EditorTestBase
 {

@@ -7,7 +7,7 @@ using Pelvevan.Services;
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
 /// <summary>
-/// Job 6, starting and method kinds: each editor opens in the action's edit popup and a change made
+/// Starting and method kinds: each editor opens in the action's edit popup and a change made
 /// there lands on the action.
 /// </summary>
 public class StartingActionEditorTests : EditorTestBase

@@ -6,7 +6,7 @@ using Pelvevan.Services;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
-/// <summary>Issue 10, job 8: the validation badges on the graph's cards and the popup they open.</summary>
+/// <summary>The validation badges on the graph's cards and the popup they open.</summary>
 public class ValidationBadgeTests : EditorTestBase
 {
     private IRenderedComponent<GraphEditorComponent> OpenGreetCustomer() =>

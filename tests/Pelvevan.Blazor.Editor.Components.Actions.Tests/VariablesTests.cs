@@ -9,7 +9,7 @@ using Syncfusion.Blazor.Inputs;
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
 /// <summary>
-/// Job 7: the action variables dialog as a card opens it (graph state and debug handler cascaded).
+/// The action variables dialog as a card opens it (graph state and debug handler cascaded).
 /// </summary>
 public class VariablesTests : EditorTestBase
 {

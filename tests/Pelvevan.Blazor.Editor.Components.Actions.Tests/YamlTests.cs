@@ -7,7 +7,7 @@ using Pelvevan.Services.ActionFlow;
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
 /// <summary>
-/// Issue 10 job 5: Show YAML in the graph editor.
+/// Show YAML in the graph editor.
 /// </summary>
 public class YamlTests : EditorTestBase
 {
