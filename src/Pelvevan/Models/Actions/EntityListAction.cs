@@ -18,8 +18,8 @@ public abstract class EntityListAction : BaseAction, IEntityAction, IActionWhere
     public ConstraintsEditModel WhereConstraints { get; set; } = new();
     public int Skip { get; set; }
     public int Take { get; set; }
-    public PelvevanParameter SkipParameter { get; set; } = new();
-    public PelvevanParameter TakeParameter { get; set; } = new();
+    public PelvevanParameter SkipParameter { get; set; }
+    public PelvevanParameter TakeParameter { get; set; }
 
     /// <summary>
     /// What is said when no where constraint is set.
