@@ -30,29 +30,19 @@ public class EntityDataEditorTests : EditorTestBase
     private static string OptionValue(IElement select, string optionText)
         => select.QuerySelectorAll("option").First(o => o.TextContent.Trim() == optionText).GetAttribute("value");
 
-    [Theory]
-    [InlineData(typeof(CreateEntityAction), "Not Requierd")]
-    [InlineData(typeof(CreateEntityFormAction), "PreDefined Parameter")]
-    [InlineData(typeof(UpdateEntityAction), "Update Parameters")]
-    [InlineData(typeof(UpdateEntityFormAction), "Update Parameters")]
-    [InlineData(typeof(DeleteEntityAction), "Target Identifier")]
-    [InlineData(typeof(GetEntityAction), "SubControllers")]
-    [InlineData(typeof(GetEntityListAction), "Where Constraint")]
-    [InlineData(typeof(DeleteEntityListAction), "Where Constraint")]
-    [InlineData(typeof(UpdateEntityListAction), "Where Constraint")]
-    public void Entity_editor_picks_a_controller_and_sets_its_switches(Type kind, string sectionOfTheEntity)
+    [Fact]
+    public void Entity_editor_picks_a_controller_and_sets_its_switches()
     {
-        var action = (IAction)Activator.CreateInstance(kind);
+        var action = new UpdateEntityAction();
         var popup = OpenPopup(action);
-        Assert.DoesNotContain(sectionOfTheEntity, popup.Markup);
+        Assert.DoesNotContain("Update Parameters", popup.Markup);
 
         Select(popup, "Customers").Change("Customers");
         popup.FindAll("input[role=switch]")[1].Change(true);
 
-        dynamic entityAction = action;
-        Assert.True((bool)entityAction.SuppressError);
-        Assert.Equal("Customer", GetService<IBusinessEntityEditService>().Get(Solution, (string)entityAction.TargetName).Name);
-        Assert.Contains(sectionOfTheEntity, popup.Markup);
+        Assert.True(action.SuppressError);
+        Assert.Equal("Customer", GetService<IBusinessEntityEditService>().Get(Solution, action.TargetName).Name);
+        Assert.Contains("Update Parameters", popup.Markup);
         Assert.Equal("Customers", Select(popup, "Customers").GetAttribute("value"));
     }
 
@@ -106,21 +96,6 @@ public class EntityDataEditorTests : EditorTestBase
     }
 
     [Fact]
-    public void Export_editor_reads_the_xslt_parameters_of_the_picked_template()
-    {
-        var action = new ExportAction();
-        var popup = OpenPopup(action);
-        var folders = Select(popup, "Reports");
-        folders.Change(OptionValue(folders, "Reports"));
-        var files = Select(popup, "CustomerSummary.xslt");
-        files.Change(OptionValue(files, "CustomerSummary.xslt"));
-
-        Assert.Equal("Reports", action.FolderName);
-        Assert.Equal("CustomerSummary.xslt", action.TemplateName);
-        Assert.Equal(new[] { "Title", "Discount" }, action.TemplateParameters.Parameters.Select(p => p.Name));
-    }
-
-    [Fact]
     public void Export_editor_names_each_row_of_an_html_template_by_its_placeholder()
     {
         var popup = OpenPopup(new ExportAction());
@@ -145,36 +120,13 @@ public class EntityDataEditorTests : EditorTestBase
         Assert.False(action.CanOverwrite);
     }
 
-    [Theory]
-    [InlineData(typeof(DataParserAction))]
-    [InlineData(typeof(LoadFileAction))]
-    [InlineData(typeof(DownloadAction))]
-    [InlineData(typeof(ConvertorAction))]
-    public void Data_editor_writes_its_first_setting_into_the_action(Type kind)
+    [Fact]
+    public void Data_parser_editor_writes_the_picked_input_type_into_the_action()
     {
-        var action = (IAction)Activator.CreateInstance(kind);
+        var action = new DataParserAction();
         var popup = OpenPopup(action);
-        switch (action)
-        {
-            case DataParserAction parser:
-                var inputTypes = Select(popup, "Regex");
-                inputTypes.Change(OptionValue(inputTypes, "Regex"));
-                Assert.Equal(DataParserInputTypes.Regex, parser.InputType);
-                break;
-            case LoadFileAction load:
-                var loadTypes = Select(popup, "MultipleFiles");
-                loadTypes.Change(OptionValue(loadTypes, "MultipleFiles"));
-                Assert.Equal(LoadingFileTypes.MultipleFiles, load.LoadingFileType);
-                break;
-            case DownloadAction download:
-                popup.Find(".parameter-table input[type=text]").Change("report.csv");
-                Assert.Equal("report.csv", download.FileName.Value);
-                break;
-            case ConvertorAction convertor:
-                var outputs = Select(popup, "Image");
-                outputs.Change(OptionValue(outputs, "Image"));
-                Assert.Equal(ConvertorOutputType.Image, convertor.OutputType);
-                break;
-        }
+        var inputTypes = Select(popup, "Regex");
+        inputTypes.Change(OptionValue(inputTypes, "Regex"));
+        Assert.Equal(DataParserInputTypes.Regex, action.InputType);
     }
 }

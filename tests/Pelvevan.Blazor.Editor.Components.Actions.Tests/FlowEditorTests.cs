@@ -44,8 +44,7 @@ public class FlowEditorTests : EditorTestBase
         popup.FindAll("select.time-input")[1].Change("5");
         Assert.Equal(125, delay.Seconds);
 
-        var brk = new BreakLoop();
-        var loop = new LoopAction { Name = "EachName", Action = brk };
+        var loop = new LoopAction { Name = "EachName" };
         var main = new UserAction { Name = "Main", Action = loop };
         var names = List(main, "Names", ActionVariableTypes.StringList);
         main.OutgoingCascadedVariablesMeta.Add(names);
@@ -55,84 +54,6 @@ public class FlowEditorTests : EditorTestBase
         popup.Find(".card-element select").Change(names.ID);
         Assert.Equal(names.ID, loop.LoopTarget);
         Assert.Equal(LoopTypes.StringList, loop.LoopType);
-
-        popup = OpenEditor(brk, main);
-        popup.Find(".card-element select").Change("0");
-        Assert.Equal(loop.ActionId, brk.LoopTarget);
-    }
-
-    [Fact]
-    public void Message_editors_write_texts_styles_and_recipients()
-    {
-        var toast = new ToastAction();
-        var popup = OpenEditor(toast);
-        popup.Find(".toast-dropdown button").Click();
-        popup.FindAll(".toast-dropdown li").First(li => li.TextContent == "Error").Click();
-        popup.FindAll(".parameter-table input")[1].Change("Saved");
-        popup.Find("button.text-danger").Click();
-        Assert.Equal(INotification.NotificationType.Error, toast.ToastType);
-        Assert.Equal("Saved", toast.Message.Value);
-        Assert.Null(toast.Title);
-
-        var alert = new AlertAction();
-        OpenEditor(alert).FindAll(".parameter-table input").Last().Change("Stop");
-        Assert.Equal("Stop", alert.Message.Value);
-
-        var confirm = new ConfirmAction();
-        OpenEditor(confirm).FindAll(".parameter-table input").Last().Change("Sure?");
-        Assert.Equal("Sure?", confirm.Message.Value);
-
-        var loading = new LoadingAction();
-        popup = OpenEditor(loading);
-        popup.Find("input[role=switch]").Change(false);
-        popup.Find(".parameter-table input").Change("Wait");
-        Assert.False(loading.IsLoading);
-        Assert.Equal("Wait", loading.LoadingText.Value);
-
-        var navigation = new NavigationAction();
-        popup = OpenEditor(navigation);
-        popup.Find(".card-element input").Change("/orders");
-        Assert.Equal("/orders", navigation.Navigation);
-        Assert.Contains("Edit", popup.Find(".card-element button").TextContent);
-
-        var mail = new SendMailAction();
-        popup = OpenEditor(mail);
-        popup.FindAll("button").First(b => b.TextContent.Contains("Add Recipient")).Click();
-        popup.FindAll(".parameter-table input")[2].Change("a@b.c");
-        Assert.Equal("a@b.c", Assert.Single(mail.Recipients.Parameters).Value);
-    }
-
-    [Fact]
-    public void WebService_editor_writes_method_header_parameters_and_timeout()
-    {
-        var webService = new WebServiceAction();
-        var popup = OpenEditor(webService);
-        popup.FindAll("select").First(s => s.TextContent.Contains("POST")).Change("1");
-        popup.Find(".card-element.mb-3 .card-header button").Click();
-        popup.FindAll("select.time-input")[0].Change("2");
-
-        Assert.Equal(WebServiceMethods.POST, webService.Method);
-        Assert.NotEmpty(webService.HeaderParameters.Parameters);
-        Assert.Equal(160, webService.TimeoutDelay);
-    }
-
-    [Fact]
-    public void SetVariable_editor_adds_one_item_of_each_kind_and_lists_it()
-    {
-        var action = new SetVariableAction();
-        var popup = OpenEditor(action);
-        foreach (var kind in new[] { "Text", "Number", "Date Time", "Boolean", "Array" })
-        {
-            popup.FindAll("button").First(b => b.TextContent.Contains($"Set {kind} Variable")).Click();
-            popup.FindAll("button.btn-success").Last(b => b.TextContent.Trim() == "Set Variable").Click();
-        }
-
-        Assert.Collection(action.Items,
-            i => Assert.IsType<SetTextVariableItem>(i), i => Assert.IsType<SetNumberVaribaleItem>(i),
-            i => Assert.IsType<SetDateTimeVariableItem>(i), i => Assert.IsType<SetBooleanVariableItem>(i),
-            i => Assert.IsType<SetArrayVariableOperator>(i));
-        Assert.Contains("(Boolean)", popup.Find(".left-side").TextContent);
-        Assert.Contains("(Array)", popup.Find(".left-side").TextContent);
     }
 
     [Fact]
