@@ -160,6 +160,18 @@ public class DebuggerTests : EditorTestBase
         Assert.Empty(debugger.DebuggingAction.Action!.IncomingCascadedVariables); // the Return step never ran
     }
 
+    [Fact]
+    public async Task A_variable_picked_from_a_list_into_a_value_parameter_gives_its_value()
+    {
+        // The Return step's Boolean row writes the picked variable's ID into the parameter value.
+        var method = (MethodAction)LoadAction("IsPreferredCustomer");
+
+        var returned = await GetService<IActionService>().GetNewActionHandler(Guid.NewGuid())
+            .RunMethodAction(Solution, method, new List<ActionVariable>());
+
+        Assert.Equal(true, returned.ReturnParameters.Single().Parameter.Result);
+    }
+
     private async Task<MethodAction> RunCitiesOfCountry(string country, Action<GetLookupAction> setUp = null)
     {
         var method = (MethodAction)LoadAction("CitiesOfCountry");
