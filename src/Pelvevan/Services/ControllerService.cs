@@ -18,23 +18,13 @@ public class ControllerService : IControllerService
 
     public Task<PelvevanBusinessEntity> GetSbeAsync(string controllerName, string key)
     {
-        var records = store.ReadList<BusinessEntityData>(RecordsFile(controllerName))
-            ?? store.ReadList<BusinessEntityData>(RecordsFile(BusinessEntityOfController(controllerName)))
+        var records = store.ReadList<BusinessEntityData>(store.RecordsFile(controllerName))
+            ?? store.ReadList<BusinessEntityData>(store.RecordsFile(BusinessEntityOfController(controllerName)))
             ?? new List<BusinessEntityData>();
-        var record = records.FirstOrDefault(r => r?.KeyProperty != null && r.KeyProperty.ValueToString == key);
+        var record = records.FirstOrDefault(r => EntityRecordStore.HasKey(r, key));
         return Task.FromResult(record == null
             ? new PelvevanBusinessEntity { NotFound = true }
             : new PelvevanBusinessEntity { Data = record });
-    }
-
-    /// <summary>
-    /// The records file of a business entity; null for no name or one that is not a plain file
-    /// name.
-    /// </summary>
-    private string RecordsFile(string businessEntityName)
-    {
-        if (string.IsNullOrEmpty(businessEntityName) || Path.GetFileName(businessEntityName) != businessEntityName) return null;
-        return Path.Combine(store.RecordsFolder, businessEntityName + ".json");
     }
 
     /// <summary>

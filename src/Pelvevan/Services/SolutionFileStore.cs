@@ -38,6 +38,15 @@ public class SolutionFileStore
 
     public string SolutionsFolder => Path.Combine(DataFolder, "Solutions");
     public string RecordsFolder => Path.Combine(DataFolder, "Records");
+
+    /// <summary>
+    /// The records file of a business entity; null for no name or one that is not a plain file
+    /// name.
+    /// </summary>
+    public string RecordsFile(string entityName) =>
+        string.IsNullOrEmpty(entityName) || Path.GetFileName(entityName) != entityName
+            ? null
+            : Path.Combine(RecordsFolder, entityName + ".json");
     public string LookupsFolder => Path.Combine(DataFolder, "Lookups");
     public string ActionFlowsFolder => Path.Combine(DataFolder, "ActionFlows");
 

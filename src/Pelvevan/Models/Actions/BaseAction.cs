@@ -267,12 +267,14 @@ public abstract class BaseAction : IAction, INodeGraph
     /// </summary>
     protected virtual bool PassesIndexVariablesTo(int exit) => true;
 
-    private static List<ActionVariableMeta> Union(IEnumerable<ActionVariableMeta> first, IEnumerable<ActionVariableMeta> second)
+    internal static bool SameVariable(ActionVariableMeta a, ActionVariableMeta b) => ReferenceEquals(a, b) || (a.ID != null && a.ID == b.ID);
+
+    internal static List<ActionVariableMeta> Union(IEnumerable<ActionVariableMeta> first, IEnumerable<ActionVariableMeta> second)
     {
         var result = new List<ActionVariableMeta>();
         foreach (var meta in (first ?? Enumerable.Empty<ActionVariableMeta>()).Concat(second ?? Enumerable.Empty<ActionVariableMeta>()))
         {
-            if (meta != null && !result.Any(m => ReferenceEquals(m, meta) || (m.ID != null && m.ID == meta.ID)))
+            if (meta != null && !result.Any(m => SameVariable(m, meta)))
             {
                 result.Add(meta);
             }

@@ -403,28 +403,13 @@ public class ActionHandler
     /// <summary>
     /// The variables the step declares: outgoing (plain, cascaded, index) and local.
     /// </summary>
-    private static List<ActionVariableMeta> OwnOutputs(IAction action)
-    {
-        var result = new List<ActionVariableMeta>();
-        var lists = new[]
-        {
-            action.OutgoingVariablesMeta, action.OutgoingCascadedVariablesMeta, action.OutgoingIndexVariablesMeta,
-            (action as BaseAction)?.LocalVariablesMeta
-        };
-        foreach (var meta in lists.Where(l => l != null).SelectMany(l => l))
-        {
-            if (meta != null && !result.Any(m => ReferenceEquals(m, meta) || (m.ID != null && m.ID == meta.ID)))
-            {
-                result.Add(meta);
-            }
-        }
-        return result;
-    }
+    private static List<ActionVariableMeta> OwnOutputs(IAction action) =>
+        BaseAction.Union(action.GetAllOutGoingVariablesMetas(), action.GetLocalVariables());
 
     private static bool IsActionInfoOutput(ActionVariableMeta meta) => meta.LocalName is ActionNameOutput or ActionDescriptionOutput;
 
     private static bool Contains(List<ActionVariableMeta> metas, ActionVariableMeta meta) =>
-        metas != null && metas.Any(m => ReferenceEquals(m, meta) || (m.ID != null && m.ID == meta.ID));
+        metas != null && metas.Any(m => BaseAction.SameVariable(m, meta));
 
     /// <summary>
     /// The step gives the variable of the definition a value: it shows among the step's local
@@ -1079,13 +1064,12 @@ public class ActionHandler
     /// <summary>
     /// The records the where clause selects, skipped and limited as the step says.
     /// </summary>
-    private List<BusinessEntityData> Select(IAction action, string entityName, Pelvevan.Models.EditModel.CopyAction.ConstraintsEditModel where,
-        int skip, PelvevanParameter skipParameter, int take, PelvevanParameter takeParameter)
+    private List<BusinessEntityData> Select(EntityListAction action, string entityName)
     {
         var selected = records.Read(entityName)
-            .Where(r => where == null || ConstraintEvaluator.EvaluateGroup(where, action, r))
+            .Where(r => action.WhereConstraints == null || ConstraintEvaluator.EvaluateGroup(action.WhereConstraints, action, r))
             .ToList();
-        return Page(selected, action, skip, skipParameter, take, takeParameter).ToList();
+        return Page(selected, action, action.Skip, action.SkipParameter, action.Take, action.TakeParameter).ToList();
     }
 
     /// <summary>
@@ -1168,7 +1152,7 @@ public class ActionHandler
     private void RunGetEntityList(GetEntityListAction action)
     {
         var entityName = records.EntityName(action.TargetName);
-        var found = Select(action, entityName, action.WhereConstraints, action.Skip, action.SkipParameter, action.Take, action.TakeParameter);
+        var found = Select(action, entityName);
         SetEntityOutputs(action, entityName, found, true);
     }
 
@@ -1198,13 +1182,12 @@ public class ActionHandler
     private void RunUpdateEntityList(UpdateEntityListAction action)
     {
         var entityName = records.EntityName(action.TargetName);
-        var selected = Select(action, entityName, action.WhereConstraints, action.Skip, action.SkipParameter, action.Take, action.TakeParameter);
-        var updated = new List<IBusinessEntity>();
+        var selected = Select(action, entityName);
         foreach (var record in selected)
         {
             ApplyParameters(record, action.UpdateParameters, action);
-            updated.Add(records.Upsert(entityName, record));
         }
+        var updated = records.Upsert(entityName, selected);
         AddNote(action, $"{updated.Count} record(s) of {entityName} updated.");
         SetEntityOutputs(action, entityName, updated, true);
     }
@@ -1222,7 +1205,7 @@ public class ActionHandler
     private void RunDeleteEntityList(DeleteEntityListAction action)
     {
         var entityName = records.EntityName(action.TargetName);
-        var selected = Select(action, entityName, action.WhereConstraints, action.Skip, action.SkipParameter, action.Take, action.TakeParameter);
+        var selected = Select(action, entityName);
         int removed = records.Delete(entityName, selected.Select(r => r.KeyProperty?.ValueToString));
         AddNote(action, $"{removed} record(s) of {entityName} deleted.");
     }

@@ -48,14 +48,14 @@ internal class EntityRecordStore
 
     public List<BusinessEntityData> Read(string entityName)
     {
-        var file = RecordsFile(entityName);
+        var file = store.RecordsFile(entityName);
         return (file == null ? null : store.ReadList<BusinessEntityData>(file))?.Where(r => r != null).ToList()
             ?? new List<BusinessEntityData>();
     }
 
     public void Write(string entityName, List<BusinessEntityData> records)
     {
-        var file = RecordsFile(entityName)
+        var file = store.RecordsFile(entityName)
             ?? throw new InvalidOperationException($"'{entityName}' is not a business entity name.");
         store.WriteFile(file, JsonConvert.SerializeObject(records, Formatting.Indented, store.Settings));
     }
@@ -70,26 +70,39 @@ internal class EntityRecordStore
     /// (with a new key when it has none: the next number for a numeric key, else a new GUID).
     /// Returns the stored record.
     /// </summary>
-    public BusinessEntityData Upsert(string entityName, IBusinessEntity record)
+    public BusinessEntityData Upsert(string entityName, IBusinessEntity record) => Upsert(entityName, new[] { record }).Single();
+
+    /// <summary>
+    /// Writes the records as the single-record Upsert does, reading and writing the file once.
+    /// </summary>
+    public List<BusinessEntityData> Upsert(string entityName, IEnumerable<IBusinessEntity> changed)
     {
         var records = Read(entityName);
-        var data = ToData(record, entityName);
-        var key = data.KeyProperty;
-        if (key != null && string.IsNullOrEmpty(key.ValueToString))
+        var stored = new List<BusinessEntityData>();
+        foreach (var record in changed)
         {
-            key.Value = NewKey(records, key);
+            var data = ToData(record, entityName);
+            var key = data.KeyProperty;
+            if (key != null && string.IsNullOrEmpty(key.ValueToString))
+            {
+                key.Value = NewKey(records, key);
+            }
+            var index = records.FindIndex(r => key != null && HasKey(r, key.ValueToString));
+            if (index >= 0)
+            {
+                records[index] = data;
+            }
+            else
+            {
+                records.Add(data);
+            }
+            stored.Add(data);
         }
-        var index = records.FindIndex(r => key != null && HasKey(r, key.ValueToString));
-        if (index >= 0)
+        if (stored.Count > 0)
         {
-            records[index] = data;
+            Write(entityName, records);
         }
-        else
-        {
-            records.Add(data);
-        }
-        Write(entityName, records);
-        return data;
+        return stored;
     }
 
     /// <summary>
@@ -203,17 +216,5 @@ internal class EntityRecordStore
             return max + 1;
         }
         return Guid.NewGuid().ToString();
-    }
-
-    /// <summary>
-    /// The records file of an entity; null for no name or one that is not a plain file name.
-    /// </summary>
-    private string RecordsFile(string entityName)
-    {
-        if (string.IsNullOrEmpty(entityName) || Path.GetFileName(entityName) != entityName)
-        {
-            return null;
-        }
-        return Path.Combine(store.RecordsFolder, entityName + ".json");
     }
 }
