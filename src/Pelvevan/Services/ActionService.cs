@@ -176,7 +176,7 @@ public class ActionService : IActionService
     /// </summary>
     private IAction CopyWithNewIds(IAction action)
     {
-        var ids = new[] { action }.Concat(action.GetAllChildActions() ?? new List<IAction>())
+        var ids = action.GetAllChildActions()
             .Select(a => a.ActionId)
             .Where(id => !string.IsNullOrEmpty(id))
             .Distinct()

@@ -336,13 +336,10 @@
         scheduleRedraw();
     };
 
-    window.InitDrag = function (nodeId) { // any .graph-node can be moved; the id needs no set-up
-        init();
-        scheduleRedraw();
-    };
+    window.InitDrag = window.initDrag; // any .graph-node can be moved; the node's id needs no set-up
 
     window.DrawLine = function (fromId, toId, kind) {
-        if (!fromId || !toId || kind === 'NewItem') return;
+        if (!fromId || !toId) return;
         init();
         var key = lineKey(fromId, toId);
         var line = lines.get(key);
@@ -375,10 +372,6 @@
     };
 
     window.SetTrailingPoint = function (nodeId, dragMode) {
-        if (Array.isArray(nodeId)) { // tolerate the two values arriving as one array
-            dragMode = nodeId[1];
-            nodeId = nodeId[0];
-        }
         init();
         clearTrailing();
         var path = newPath();
@@ -389,9 +382,7 @@
         scheduleRedraw();
     };
 
-    window.RemoveTrailingPoint = function () {
-        clearTrailing();
-    };
+    window.RemoveTrailingPoint = clearTrailing;
 
     window.highLightLine = function (parentId, childId) {
         var line = lines.get(lineKey(parentId, childId));

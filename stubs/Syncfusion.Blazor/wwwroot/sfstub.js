@@ -19,8 +19,8 @@ function matches(target, selector) {
     }
 }
 
-export function attachContextMenu(key, selector, menuId, dotnet) {
-    detachContextMenu(key);
+export function attachContextMenu(selector, menuId, dotnet) {
+    detachContextMenu(menuId);
     const onContextMenu = e => {
         if (!matches(e.target, selector)) return;
         e.preventDefault();
@@ -40,14 +40,14 @@ export function attachContextMenu(key, selector, menuId, dotnet) {
     document.addEventListener('contextmenu', onContextMenu);
     document.addEventListener('mousedown', onMouseDown, true);
     document.addEventListener('keydown', onKeyDown);
-    menus.set(key, { onContextMenu, onMouseDown, onKeyDown });
+    menus.set(menuId, { onContextMenu, onMouseDown, onKeyDown });
 }
 
-export function detachContextMenu(key) {
-    const m = menus.get(key);
+export function detachContextMenu(menuId) {
+    const m = menus.get(menuId);
     if (!m) return;
     document.removeEventListener('contextmenu', m.onContextMenu);
     document.removeEventListener('mousedown', m.onMouseDown, true);
     document.removeEventListener('keydown', m.onKeyDown);
-    menus.delete(key);
+    menus.delete(menuId);
 }

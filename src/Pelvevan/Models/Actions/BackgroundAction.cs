@@ -42,10 +42,5 @@ public class BackgroundAction : BaseAction, IStartingAction, ICancelOnErrorActio
         {
             AddError(errors, ErrorType.Error, "The number of tries cannot be negative.");
         }
-
-        if (Action == null)
-        {
-            AddError(errors, ErrorType.Warning, "The action has no steps.");
-        }
     }
 }

@@ -681,6 +681,10 @@ public abstract class BaseAction : IAction, INodeGraph
             }
         }
         ValidateAction(errors);
+        if (this is IStartingAction && Action == null)
+        {
+            AddError(errors, ErrorType.Warning, "The action has no steps.");
+        }
         return new PelvevanActionResult
         {
             ResultObject = this,

@@ -31,10 +31,5 @@ public class EventAction : BaseAction, IStartingAction, ICancelOnErrorAction, IA
         {
             AddError(errors, ErrorType.Error, "No business controller is selected.");
         }
-
-        if (Action == null)
-        {
-            AddError(errors, ErrorType.Warning, "The action has no steps.");
-        }
     }
 }

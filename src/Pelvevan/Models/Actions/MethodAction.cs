@@ -66,10 +66,5 @@ public class MethodAction : BaseAction, IStartingAction, ICancelOnErrorAction
         {
             AddError(errors, ErrorType.Warning, "The method has return values but no return action.");
         }
-
-        if (Action == null)
-        {
-            AddError(errors, ErrorType.Warning, "The action has no steps.");
-        }
     }
 }

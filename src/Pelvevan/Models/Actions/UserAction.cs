@@ -81,10 +81,5 @@ public class UserAction : BaseAction, IStartingAction, ICancelOnErrorAction
         var result = new PelvevanActionResult { Errors = errors };
         ValidateBooleanMethodCaller(result, VisibilityMethod, "Visibility method", VisibilityMethod?.ReturnParameters);
         ValidateBooleanMethodCaller(result, EnableMethod, "Enable method", EnableMethod?.ReturnParameters);
-
-        if (Action == null)
-        {
-            AddError(errors, ErrorType.Warning, "The action has no steps.");
-        }
     }
 }

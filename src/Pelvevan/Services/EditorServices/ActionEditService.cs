@@ -140,13 +140,10 @@ public class ActionEditService : IActionEditService
         foreach (var entity in businessEntities ?? new List<BusinessEntityEditModel>())
         {
             var places = new List<string>();
-            foreach (var baseEntity in entity.BaseEntities ?? new List<BaseEntityEditModel>())
+            foreach (var property in entity.AllProperties())
             {
-                foreach (var property in baseEntity?.Properties?.Property ?? new List<Pelvevan.Models.EditModel.Property>())
-                {
-                    if (MethodReferences.Refers(MethodReferences.ToToken(property, store.Serializer), methodAction.ActionId))
-                        places.Add("Properties/" + property.Name);
-                }
+                if (MethodReferences.Refers(MethodReferences.ToToken(property, store.Serializer), methodAction.ActionId))
+                    places.Add("Properties/" + property.Name);
             }
 
             // Any other part of the entity that calls the method shows as "{member}/{name}".
@@ -184,9 +181,8 @@ public class ActionEditService : IActionEditService
 
     private static IEnumerable<string> Properties(BusinessEntityEditModel entity)
     {
-        return (entity?.BaseEntities ?? new List<BaseEntityEditModel>())
-            .SelectMany(b => b?.Properties?.Property ?? new List<Pelvevan.Models.EditModel.Property>())
-            .Select(p => p?.Name)
+        return (entity?.AllProperties() ?? Enumerable.Empty<Pelvevan.Models.EditModel.Property>())
+            .Select(p => p.Name)
             .Where(name => !string.IsNullOrEmpty(name))
             .Distinct();
     }

@@ -128,11 +128,7 @@ internal class EntityRecordStore
     {
         var record = new BusinessEntityData { Configuration = new BusinessEntityConfiguration { Name = entityName } };
         var definition = solution == null ? null : entities?.Get(solution, entityName);
-        var fields = definition?.BaseEntities?
-            .Where(b => b?.Properties?.Property != null)
-            .SelectMany(b => b.Properties.Property)
-            .Where(p => p != null)
-            .ToList();
+        var fields = definition?.AllProperties().ToList();
         if (fields != null && fields.Count > 0)
         {
             foreach (var field in fields)

@@ -44,7 +44,7 @@ public class BusinessEntityEditModel : BaseEditModel
         return baseEntity?.Properties?.Property?.FirstOrDefault(p => p.BaseEntityPropertyName == basePropertyName);
     }
 
-    private IEnumerable<Pelvevan.Models.EditModel.Property> AllProperties()
+    public IEnumerable<Pelvevan.Models.EditModel.Property> AllProperties()
     {
         return (BaseEntities ?? new List<BaseEntityEditModel>())
             .Where(b => b?.Properties?.Property != null)

@@ -20,13 +20,7 @@ namespace Pelvevan.Blazor.Editor.Components.Solution.BusinessEntityComp
 
         private IEnumerable<string> GetPropertyNames()
         {
-            if (BusinessEntity?.BaseEntities == null)
-            {
-                return Enumerable.Empty<string>();
-            }
-            return BusinessEntity.BaseEntities
-                .Where(baseEntity => baseEntity?.Properties?.Property != null)
-                .SelectMany(baseEntity => baseEntity.Properties.Property)
+            return (BusinessEntity?.AllProperties() ?? Enumerable.Empty<Pelvevan.Models.EditModel.Property>())
                 .Select(property => property.BaseEntityPropertyName)
                 .Where(name => name == Value || ExcludedProperties == null || !ExcludedProperties.Contains(name))
                 .Distinct();
