@@ -357,33 +357,46 @@ public abstract class BaseAction : IAction, INodeGraph
         var logs = new List<VariableInUseLog>();
         foreach (var child in Chain(false))
         {
-            foreach (var property in child.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            foreach (var property in SettingProperties(child))
             {
-                if (NotSettings.Contains(property.Name) || !property.CanRead || property.GetIndexParameters().Length > 0
-                    || property.IsDefined(typeof(JsonIgnoreAttribute)))
-                {
-                    continue;
-                }
-                bool found;
-                if (property.PropertyType == typeof(string))
-                {
-                    found = MatchText((string)property.GetValue(child), match, out var newValue);
-                    if (found && newValue != (string)property.GetValue(child) && property.CanWrite)
-                    {
-                        property.SetValue(child, newValue);
-                    }
-                }
-                else
-                {
-                    found = Scan(property.GetValue(child), match, new HashSet<object>(ReferenceEqualityComparer.Instance), 0);
-                }
-                if (found)
+                if (MatchProperty(child, property, match, new HashSet<object>(ReferenceEqualityComparer.Instance), 0))
                 {
                     logs.Add(new VariableInUseLog { Action = child, PropertyName = property.Name });
                 }
             }
         }
         return logs;
+    }
+
+    /// <summary>
+    /// The public settings of an object: readable, no indexer, not left out of its JSON and, for
+    /// an action, none of NotSettings.
+    /// </summary>
+    private static IEnumerable<PropertyInfo> SettingProperties(object owner) =>
+        owner.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
+            .Where(property => property.CanRead && property.GetIndexParameters().Length == 0 && !property.IsDefined(typeof(JsonIgnoreAttribute))
+                && !(owner is IAction && NotSettings.Contains(property.Name)));
+
+    /// <summary>
+    /// Applies match to one setting: a text directly (writing back a rewritten text), anything
+    /// else through Scan.
+    /// </summary>
+    private static bool MatchProperty(object owner, PropertyInfo property, Func<string, string> match, HashSet<object> seen, int depth)
+    {
+        if (property.PropertyType != typeof(string))
+        {
+            return Scan(property.GetValue(owner), match, seen, depth);
+        }
+        var text = (string)property.GetValue(owner);
+        if (!MatchText(text, match, out var newText))
+        {
+            return false;
+        }
+        if (newText != text && property.CanWrite)
+        {
+            property.SetValue(owner, newText);
+        }
+        return true;
     }
 
     private static bool MatchText(string value, Func<string, string> match, out string newValue)
@@ -470,35 +483,15 @@ public abstract class BaseAction : IAction, INodeGraph
         {
             return false;
         }
-        foreach (var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
+        // A nested action (e.g. a user action's visibility method) is scanned for its settings
+        // only; a variable definition only for the value given to it.
+        foreach (var property in SettingProperties(value))
         {
-            if (!property.CanRead || property.GetIndexParameters().Length > 0 || property.IsDefined(typeof(JsonIgnoreAttribute)))
+            if (value is ActionVariableMeta && property.Name != nameof(ActionVariableDynamicMeta.Parameter) && property.Name != nameof(ActionVariableMeta.DefaultValue))
             {
                 continue;
             }
-            // A nested action (e.g. a user action's visibility method) is scanned for its settings
-            // only; a variable definition only for the value given to it.
-            if ((value is IAction && NotSettings.Contains(property.Name))
-                || (value is ActionVariableMeta && property.Name != nameof(ActionVariableDynamicMeta.Parameter) && property.Name != nameof(ActionVariableMeta.DefaultValue)))
-            {
-                continue;
-            }
-            if (property.PropertyType == typeof(string))
-            {
-                var text = (string)property.GetValue(value);
-                if (MatchText(text, match, out var newText))
-                {
-                    found = true;
-                    if (newText != text && property.CanWrite)
-                    {
-                        property.SetValue(value, newText);
-                    }
-                }
-            }
-            else if (!property.PropertyType.IsValueType)
-            {
-                found |= Scan(property.GetValue(value), match, seen, depth + 1);
-            }
+            found |= MatchProperty(value, property, match, seen, depth + 1);
         }
         return found;
     }
@@ -545,13 +538,8 @@ public abstract class BaseAction : IAction, INodeGraph
     private List<string> GetReferencedVariables()
     {
         var references = new List<string>();
-        foreach (var property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+        foreach (var property in SettingProperties(this))
         {
-            if (NotSettings.Contains(property.Name) || !property.CanRead || property.GetIndexParameters().Length > 0
-                || property.IsDefined(typeof(JsonIgnoreAttribute)))
-            {
-                continue;
-            }
             Func<string, string> collect = text =>
             {
                 foreach (Match token in VariableToken.Matches(text))
@@ -560,14 +548,7 @@ public abstract class BaseAction : IAction, INodeGraph
                 }
                 return null;
             };
-            if (property.PropertyType == typeof(string))
-            {
-                MatchText((string)property.GetValue(this), collect, out _);
-            }
-            else
-            {
-                Scan(property.GetValue(this), collect, new HashSet<object>(ReferenceEqualityComparer.Instance), 0);
-            }
+            MatchProperty(this, property, collect, new HashSet<object>(ReferenceEqualityComparer.Instance), 0);
         }
         return references.Distinct().ToList();
     }

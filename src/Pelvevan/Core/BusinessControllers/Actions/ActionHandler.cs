@@ -759,11 +759,7 @@ public class ActionHandler
     {
         foreach (var parameter in returnAction.ReturnParameters ?? new List<ActionVariableDynamicMeta>())
         {
-            var value = ActionVariableResolver.Convert(ActionVariableResolver.GetValue(parameter.Parameter, returnAction), parameter.Type);
-            if (parameter.Parameter != null)
-            {
-                parameter.Parameter.Result = value;
-            }
+            var value = ActionVariableResolver.Evaluate(parameter.Parameter, returnAction, parameter.Type);
             Put(returnAction.LocalVariables, new ActionVariable
             {
                 ID = parameter.ID,
@@ -790,11 +786,7 @@ public class ActionHandler
         var inputs = new List<ActionVariable>();
         foreach (var parameter in caller.RequiredParameters ?? new List<ActionVariableDynamicMeta>())
         {
-            var value = ActionVariableResolver.Convert(ActionVariableResolver.GetValue(parameter.Parameter, caller), parameter.Type);
-            if (parameter.Parameter != null)
-            {
-                parameter.Parameter.Result = value;
-            }
+            var value = ActionVariableResolver.Evaluate(parameter.Parameter, caller, parameter.Type);
             inputs.Add(new ActionVariable(method, parameter.Name, value, parameter.Type ?? GuessType(value)));
         }
 
@@ -1007,11 +999,7 @@ public class ActionHandler
     /// </summary>
     private static string TargetKey(PelvevanParameter identifier, IAction action)
     {
-        var value = ActionVariableResolver.GetValue(identifier, action);
-        if (identifier != null)
-        {
-            identifier.Result = value;
-        }
+        var value = ActionVariableResolver.Evaluate(identifier, action);
         return value switch
         {
             PelvevanBusinessEntity entity => entity.Data?.KeyProperty?.ValueToString,
@@ -1028,8 +1016,7 @@ public class ActionHandler
             {
                 continue;
             }
-            var value = ActionVariableResolver.GetValue(parameter, action);
-            parameter.Result = value;
+            var value = ActionVariableResolver.Evaluate(parameter, action);
             var field = ActionVariableResolver.GetField(record, parameter.Name);
             if (field == null)
             {
@@ -1089,8 +1076,7 @@ public class ActionHandler
         {
             return fallback;
         }
-        var value = ActionVariableResolver.GetValue(parameter, action);
-        parameter.Result = value;
+        var value = ActionVariableResolver.Evaluate(parameter, action);
         return ActionVariableResolver.TryNumber(value, out var number) ? (int)number : fallback;
     }
 
@@ -1266,11 +1252,7 @@ public class ActionHandler
     /// </summary>
     private static void RunDataParser(DataParserAction action)
     {
-        var input = ActionVariableResolver.GetValue(action.InputParameter, action);
-        if (action.InputParameter != null)
-        {
-            action.InputParameter.Result = input;
-        }
+        var input = ActionVariableResolver.Evaluate(action.InputParameter, action);
         foreach (var parameter in action.ParseParameters ?? new List<ParserParameter>())
         {
             var value = DataParserRunner.Parse(action, parameter, input, out var type);

@@ -152,6 +152,20 @@ internal static class ActionVariableResolver
     /// <summary>
     /// The parameter's value as text.
     /// </summary>
+    /// <summary>
+    /// The parameter's value (in the given type), also kept as the parameter's Result for the
+    /// debugger.
+    /// </summary>
+    public static object Evaluate(PelvevanParameter parameter, IAction action, ActionVariableTypes? type = null)
+    {
+        var value = Convert(GetValue(parameter, action), type);
+        if (parameter != null)
+        {
+            parameter.Result = value;
+        }
+        return value;
+    }
+
     public static string GetText(PelvevanParameter parameter, IAction action)
     {
         return ToText(GetValue(parameter, action));

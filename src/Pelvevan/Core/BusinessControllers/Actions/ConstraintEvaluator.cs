@@ -113,9 +113,7 @@ internal static class ConstraintEvaluator
         {
             return ActionVariableResolver.GetField(record, parameter.Value)?.Value;
         }
-        var value = ActionVariableResolver.GetValue(parameter, action);
-        parameter.Result = value;
-        return value;
+        return ActionVariableResolver.Evaluate(parameter, action);
     }
 
     private static bool IsEmpty(PelvevanParameter parameter) => parameter == null || string.IsNullOrEmpty(parameter.Value);
