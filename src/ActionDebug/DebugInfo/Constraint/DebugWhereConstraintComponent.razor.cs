@@ -68,15 +68,14 @@ public partial class DebugWhereConstraintComponent
 
     private string RightSideRenderCondition(ConstraintEditModel constraint)
     {
-        // The right side also reads PropertyValue, which makes it show the same text as a
-        // property-based left side.
-        if (string.IsNullOrEmpty(constraint.PropertyValue))
+        var value = string.IsNullOrEmpty(constraint.PropertyName) ? constraint.PropertyValue : constraint.ParamValue;
+        if (string.IsNullOrEmpty(value))
         {
             return "NR";
         }
         else
         {
-            return constraint.PropertyValue;
+            return value;
         }
     }
 

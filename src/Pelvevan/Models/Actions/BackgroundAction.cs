@@ -34,10 +34,6 @@ public class BackgroundAction : BaseAction, IStartingAction, ICancelOnErrorActio
         {
             AddError(errors, ErrorType.Error, "The end lies before the start.");
         }
-        if (WorkerType == BackgroundWorkerType.Recurrent && RecurrentValue <= 0)
-        {
-            AddError(errors, ErrorType.Error, "The interval of a recurrent action must be greater than 0.");
-        }
         if (NumberOfTries < 0)
         {
             AddError(errors, ErrorType.Error, "The number of tries cannot be negative.");

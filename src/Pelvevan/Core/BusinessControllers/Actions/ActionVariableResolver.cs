@@ -150,9 +150,6 @@ internal static class ActionVariableResolver
     }
 
     /// <summary>
-    /// The parameter's value as text.
-    /// </summary>
-    /// <summary>
     /// The parameter's value (in the given type), also kept as the parameter's Result for the
     /// debugger.
     /// </summary>
@@ -166,6 +163,9 @@ internal static class ActionVariableResolver
         return value;
     }
 
+    /// <summary>
+    /// The parameter's value as text.
+    /// </summary>
     public static string GetText(PelvevanParameter parameter, IAction action)
     {
         return ToText(GetValue(parameter, action));
