@@ -125,8 +125,8 @@ public class ActionConstraintComponent : PelvevanSolutionComponentBase
         {
             if (Action is UserAction actionUser)
             {
-                // Only these five types get a context; any other non-null action leaves
-                // editContext as it was, which on first render is null.
+                // These five types are listed by name; any other non-null action gets a context
+                // built on the action itself.
                 this.editContext = new EditContext(actionUser);
             }
             else
@@ -152,6 +152,10 @@ public class ActionConstraintComponent : PelvevanSolutionComponentBase
                             if (Action is DeleteEntityListAction deleteListAction)
                             {
                                 this.editContext = new EditContext(deleteListAction);
+                            }
+                            else
+                            {
+                                this.editContext = new EditContext(Action);
                             }
                         }
                     }
