@@ -20,6 +20,8 @@ public class ActionVariableDebugInfoComponent : PelvevanSolutionComponentBase
 
     private bool showDialog = false;
 
+    private ActionVariable openFilesVariable;
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         // Null and empty lists both show the same message instead of an empty table.
@@ -170,9 +172,8 @@ public class ActionVariableDebugInfoComponent : PelvevanSolutionComponentBase
                 builder.OpenElement(42, "td");
                 builder.OpenElement(43, "div");
                 builder.AddAttribute(44, "class", "hand");
-                // One showDialog flag serves the whole component, so with several Files variables
-                // in the list, clicking any of them opens every files dialog.
-                builder.AddAttribute(45, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => showDialog = true));
+                // The clicked variable is remembered so that only its files dialog opens.
+                builder.AddAttribute(45, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { openFilesVariable = variable; showDialog = true; }));
                 builder.AddMarkupContent(46, "\n                                            Show files\n                                        ");
                 builder.CloseElement();
                 builder.AddMarkupContent(47, "\n                                        ");
@@ -199,7 +200,7 @@ public class ActionVariableDebugInfoComponent : PelvevanSolutionComponentBase
         builder.AddComponentParameter(52, "IsModal", true);
         builder.AddComponentParameter(53, "Width", "600px");
         builder.AddComponentParameter(54, "MinHeight", "400px");
-        builder.AddComponentParameter(55, "Visible", showDialog);
+        builder.AddComponentParameter(55, "Visible", showDialog && ReferenceEquals(openFilesVariable, variable));
         builder.AddComponentParameter(56, "VisibleChanged", EventCallback.Factory.Create<bool>(this, value => showDialog = value));
         builder.AddAttribute(57, "ChildContent", (RenderFragment)(dialog =>
         {
