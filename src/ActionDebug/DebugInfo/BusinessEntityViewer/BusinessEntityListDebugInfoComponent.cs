@@ -64,6 +64,10 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo.Busine
                 {
                     // Each list item becomes its own root viewer, which builds its own tree model
                     // from item.Data.
+                    if (businessEntityList == null)
+                    {
+                        return;
+                    }
                     foreach (PelvevanBusinessEntity item in businessEntityList)
                     {
                         contentBuilder.OpenComponent<DebugBusinessEntityDataViewer>(16);
