@@ -67,7 +67,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo.Busine
             // When BusinessEntityViewModel is null
             // we are mainly interested in a business entity. This is the root event
             // We set the tree path 
-            if(BusinessEntityViewModel == null)
+            if(BusinessEntityViewModel == null ||
+                (ReferenceEquals(BusinessEntityViewModel, rootViewModel) &&
+                 (!ReferenceEquals(rootViewModel.Value, BusinessEntity) || rootViewModel.PropertyName != DisplayText)))
             {
                 // The root model's Path and PropertyName both start as DisplayText, and child
                 // paths extend it with ".Name".
@@ -77,11 +79,14 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo.Busine
                     Value = BusinessEntity,
                     PropertyName = DisplayText
                 };
+                rootViewModel = BusinessEntityViewModel;
             }    
           
         }
 
         bool isSelected = false;
+
+        private BusinessEntityTreeViewModel rootViewModel;
 
         /// <summary>
         /// WalkThorough is a method that is called when a property is selected.
