@@ -25,12 +25,13 @@ public class DelayActionDebugSettingInfoComponent : PelvevanSolutionComponentBas
     }
 
     /// <summary>
-    /// The "mm" format covers only the minutes part, so hours are dropped. For example, 3725
-    /// seconds shows as "02:05", not "62:05".
+    /// The minutes part counts all whole minutes, so hours are folded into it. For example, 3725
+    /// seconds shows as "62:05".
     /// </summary>
     private string ConvertTimeSpan()
     {
-        return TimeSpan.FromSeconds(DelayAction.Seconds).ToString(@"mm\:ss");
+        var time = TimeSpan.FromSeconds(DelayAction.Seconds);
+        return $"{(int)time.TotalMinutes:00}:{time.Seconds:00}";
     }
 
 }
