@@ -52,7 +52,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions
           __builder.AddAttribute(6, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => this.toggleCollapse = !this.toggleCollapse));
           __builder.OpenElement(7, "div");
           __builder.AddAttribute(8, "class", "header-name-container");
-          __builder.AddContent(9, string.Format("{0} ( {1} )", this.MainActionHeader, this.Actions.Count));
+          __builder.AddContent(9, string.Format("{0} ( {1} )", this.MainActionHeader, this.Actions?.Count ?? 0));
           __builder.CloseElement();
           __builder.AddMarkupContent(10, "\n                ");
           __builder.OpenElement(11, "div");
