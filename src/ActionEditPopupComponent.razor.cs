@@ -336,7 +336,11 @@ namespace Pelvevan.Blazor.Editor.Components.Actions
         {
             if (id == Action.ActionId)
             {
-                ClosePopup();
+                InvokeAsync(() =>
+                {
+                    ClosePopup();
+                    StateHasChanged();
+                });
             }
         }
 
