@@ -114,9 +114,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions
                             __builder.OpenComponent<Syncfusion.Blazor.Buttons.SfCheckBox<bool>>(29);
                             __builder.AddComponentParameter(30, "Disabled", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(action.Disabled));
                             __builder.AddComponentParameter(31, "Checked", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(action.IsSelected));
-                            // This handler flips IsSelected directly, bypassing the cascade and
-                            // the Disabled check.
-                            __builder.AddComponentParameter(32, "CheckedChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<bool>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, () => action.IsSelected = !action.IsSelected)));
+                            // The cell's click handler applies the change, so this handler does
+                            // nothing.
+                            __builder.AddComponentParameter(32, "CheckedChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<bool>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<bool>(this, () => { })));
                             __builder.CloseComponent();
                             __builder.CloseElement();
                             __builder.AddMarkupContent(33, "\n                            ");
