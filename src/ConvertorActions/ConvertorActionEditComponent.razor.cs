@@ -81,8 +81,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ConvertorActions
 
         /// <summary>
         /// File inputs, and json, xml or html variables, can only become Pdf, Image or Compress.
-        /// Other inputs keep whatever list the field already holds, so a narrowed list is not
-        /// widened again after the input changes.
+        /// Other inputs get the full output list again.
         /// </summary>
         private void FilteredOutput()
         {
@@ -93,6 +92,10 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ConvertorActions
             else if((ConvertorAction.FileType == "json" || ConvertorAction.FileType == "xml") || ConvertorAction.FileType == "html")
             {
                 outputSource = new List<string> { "Pdf", "Image", "Compress" };
+            }
+            else
+            {
+                outputSource = new List<string> { "Pdf", "Image", "Xls", "Xlsx", "Compress" };
             }
         }
 
