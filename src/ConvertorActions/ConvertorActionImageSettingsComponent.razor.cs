@@ -80,10 +80,17 @@ public class ConvertorActionImageSettingsComponent : PelvevanSolutionComponentBa
         {
             using var ms = new MemoryStream();
 
-            // OpenReadStream throws once the file exceeds 512000 bytes, and nothing here catches
-            // it, so originalImage keeps the previous upload (or stays null) when a larger file is
+            // OpenReadStream throws once the file exceeds 512000 bytes; the exception is caught
+            // here, so originalImage keeps the previous upload (or stays null) when a larger file is
             // chosen.
-            await file.File.OpenReadStream(maxAllowedSize: 512000).CopyToAsync(ms);
+            try
+            {
+                await file.File.OpenReadStream(maxAllowedSize: 512000).CopyToAsync(ms);
+            }
+            catch (IOException)
+            {
+                return;
+            }
 
             // The new bytes replace any earlier upload; the preview and the uploader thumbnail
             // both read only this field.
