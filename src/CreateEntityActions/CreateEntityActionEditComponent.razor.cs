@@ -183,14 +183,14 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.CreateEntityActions
                 // described the previous entity's output.
                 CreateEntityAction.OutgoingCascadedVariablesMeta.RemoveAll(x => x.LocalName != "ActionName" && x.LocalName != "ActionDescription");
 
+                CreateEntityAction.TargetName = newTarget;
+
                 var newSource = controllerService.GetController(Solution, newTarget);
 
-                // When the controller is missing, the cleanup above has already run but TargetName
-                // is left unchanged.
+                // When the controller is missing, the cleanup above has already run and no entity
+                // is shown.
                 if (newSource is not null)
                 {
-                    CreateEntityAction.TargetName = newTarget;
-
                     // The entity is looked up by the controller's BusinessEntityName rather than
                     // by newTarget, which is the controller's name.
                     SelectedSource = BusinessEntityEs.Get(Solution, newSource.PelvevanBusinessEntity.BusinessEntityName);
@@ -237,9 +237,10 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.CreateEntityActions
             {
                 var sourcePelvevanProcess = controllerService.GetControllersList(Solution);
 
-                // Matches TargetName against each controller's entity name; when nothing matches,
-                // SelectedSource keeps whatever value it already had.
-                var selectedPelvevanProcess = sourcePelvevanProcess.FirstOrDefault(x => x.PelvevanBusinessEntity.BusinessEntityName == CreateEntityAction.TargetName);
+                // Matches TargetName against each controller's name, else its entity name; when
+                // nothing matches, SelectedSource keeps whatever value it already had.
+                var selectedPelvevanProcess = sourcePelvevanProcess.FirstOrDefault(x => x.Name == CreateEntityAction.TargetName)
+                    ?? sourcePelvevanProcess.FirstOrDefault(x => x.PelvevanBusinessEntity.BusinessEntityName == CreateEntityAction.TargetName);
 
                 if (selectedPelvevanProcess is not null)
                 {
