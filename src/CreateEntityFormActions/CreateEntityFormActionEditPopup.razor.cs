@@ -137,14 +137,15 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.CreateEntityFormActions
         }
 
         /// <summary>
-        /// Here TargetName is looked up directly as a business entity name; OnTargetChanged instead
-        /// resolves it through the controller first.
+        /// Here TargetName is resolved through the controller to its business entity, as in
+        /// OnTargetChanged; a TargetName that names no controller is looked up as an entity name.
         /// </summary>
         protected override void OnInitialized()
         {
             if (!string.IsNullOrEmpty(CreateEntityFormAction.TargetName))
             {
-                SelectedSource = BusinessEntityEs.Get(Solution, CreateEntityFormAction.TargetName);
+                var controller = controllerService.GetController(Solution, CreateEntityFormAction.TargetName);
+                SelectedSource = BusinessEntityEs.Get(Solution, controller?.PelvevanBusinessEntity.BusinessEntityName ?? CreateEntityFormAction.TargetName);
             }
         }
 
@@ -182,14 +183,14 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.CreateEntityFormActions
                 // old entity, so those are dropped; the two built-in ones always remain.
                 CreateEntityFormAction.OutgoingCascadedVariablesMeta.RemoveAll(x => x.LocalName != "ActionName" && x.LocalName != "ActionDescription");
 
+                CreateEntityFormAction.TargetName = newTarget;
+
                 var newSource = controllerService.GetController(Solution, newTarget);
 
                 // When the controller is not found, parameters and variables have already been
-                // cleared but TargetName keeps its old value and no entity is shown.
+                // cleared and no entity is shown.
                 if (newSource is not null)
                 {
-                    CreateEntityFormAction.TargetName = newTarget;
-
                     SelectedSource = BusinessEntityEs.Get(Solution, newSource.PelvevanBusinessEntity.BusinessEntityName);
                 }
             }
