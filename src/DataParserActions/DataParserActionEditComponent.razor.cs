@@ -304,9 +304,13 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.DataParserActions
                         var index = TableIndex(parameter);
                         // Fills a default name during render, so a newly added table is never
                         // nameless. For example, the third parameter with an empty Value becomes
-                        // "Output 3".
+                        // "Output 3", or the next free number if that name is taken.
                         if (string.IsNullOrEmpty(parameter.Value))
                         {
+                            while (DataParserAction.ParseParameters.Any(p => p.Value == $"Output {index}"))
+                            {
+                                index++;
+                            }
                             parameter.Value = $"Output {index}";
                         }
 
