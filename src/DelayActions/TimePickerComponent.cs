@@ -70,12 +70,12 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.DelayActions
         }
 
         /// <summary>
-        /// Splits the incoming total, for example 125 becomes 2 minutes and 5 seconds. A total of 0
-        /// or less leaves both fields as they are.
+        /// Splits the incoming total, for example 125 becomes 2 minutes and 5 seconds. A negative
+        /// total leaves both fields as they are.
         /// </summary>
         protected override void OnParametersSet()
         {
-            if (TimeSpan > 0)
+            if (TimeSpan >= 0)
             {
                 this.Minuts = TimeSpan / 60;
                 this.Second = TimeSpan % 60;
