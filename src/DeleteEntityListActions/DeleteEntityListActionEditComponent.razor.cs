@@ -44,8 +44,8 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.DeleteEntityListActions
         /// </summary>
         private BusinessEntityEditModel SelectedSource;
         /// <summary>
-        /// True until the first SelectSource call that changes the source, so the first selection
-        /// keeps any constraints already stored on the action.
+        /// True until a stored source is loaded or the first SelectSource call changes the source,
+        /// so the first selection keeps any constraints already stored on the action.
         /// </summary>
         private bool sourceInitial = true;
 
@@ -256,6 +256,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.DeleteEntityListActions
             if (!string.IsNullOrEmpty(DeleteEntityListAction.TargetName))
             {
                 SelectedSource = BusinessEntityEs.Get(Solution, DeleteEntityListAction.TargetName);
+                sourceInitial = SelectedSource == null;
             }
         }
 
