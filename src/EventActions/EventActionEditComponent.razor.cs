@@ -214,6 +214,11 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.EventActions
             // OrConstraint is created here when null because the "Add Constraint" button adds to
             // it without a null check; an existing collection is kept as it is.
             EventAction.OrConstraint ??= new ObservableCollection<ConstraintsEditModel>();
+            // A user created event has no source dropdown, so its source is the user controller's entity.
+            if (EventAction.EventType == EventActionType.UserCreated)
+            {
+                SelectedSource = bees.Get(Solution, userService._loggedInUser.GetUserControllerName());
+            }
             // ActionList is rebuilt on every parameter set, so it always holds only the
             // EventAction entries of the current solution configuration.
             ActionList = new List<IAction>();
@@ -274,12 +279,8 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.EventActions
             // Check if EventActionType is UserCreated
             if (EventAction.EventType == EventActionType.UserCreated)
             {
-                // Get all business entities
-                var bes = bees.GetList(Solution);
-                // Get the name of the userEntity
-                var userEntityName = userService._loggedInUser.GetUserControllerName();
-                // Set the SelectedSource to the userEntity
-                SelectedSource = bes.FirstOrDefault(x => x.Name == userEntityName);
+                // Set the SelectedSource to the entity of the user controller
+                SelectedSource = bees.Get(Solution, userService._loggedInUser.GetUserControllerName());
             }
             else
             {
