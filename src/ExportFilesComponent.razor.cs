@@ -82,10 +82,13 @@ namespace Pelvevan.Blazor.Editor.Components.Actions
                     var methodCaller = allActions.FirstOrDefault(a => a is MethodCallerAction);
                     if (methodCaller is MethodCallerAction methodCallerAction)
                     {
-                        // FirstOrDefault returns null when no action has that MethodId, so the
-                        // next line needs the method to exist in the solution.
+                        // FirstOrDefault returns null when no action has that MethodId, and
+                        // then nothing more is selected.
                         var methodActionModel = allActionModels.FirstOrDefault(am => am.Action.ActionId == methodCallerAction.MethodId);
-                        methodActionModel.IsSelected = true;
+                        if (methodActionModel != null)
+                        {
+                            methodActionModel.IsSelected = true;
+                        }
                     }
                 }
             }
