@@ -51,6 +51,7 @@ public partial class GetEntityActionEditComponent
         if (!String.IsNullOrEmpty(GetEntityAction.TargetName))
         {
             SelectedSource = BusinessEntityEs.Get(Solution, GetEntityAction.TargetName);
+            sourceInitial = SelectedSource == null;
         }
     }
 
