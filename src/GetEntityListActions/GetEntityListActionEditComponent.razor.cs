@@ -40,6 +40,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.GetEntityListActions
             if (!string.IsNullOrEmpty(GetEntitiesListAction.TargetName))
             {
                 SelectedSource = BusinessEntityEs.Get(Solution, GetEntitiesListAction.TargetName);
+                sourceInitial = SelectedSource == null;
             }
         }
 
