@@ -94,6 +94,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions
         {
             JsonFiles = new List<string>();
             importedActionList = new List<IAction>();
+            allActionModels = new List<SelectableActionModel>();
             foreach (var file in downloadFiles)
             {
                 if (file.IsSelected)
