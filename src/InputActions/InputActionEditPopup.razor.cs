@@ -418,6 +418,7 @@ public class InputActionEditPopup : PelvevanSolutionComponentBase
     {
         dragStarted = true;
         draggedItemIndex = GetParameterIndex(inputParameter);
+        dragOverItemIndex = draggedItemIndex;
     }
     
     private void DragOver(DragEventArgs args,InputActionParameter inputParameter)
