@@ -49,6 +49,8 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
         private List<string> dataTableColumns;
 
         private string cacheTarget = "";
+
+        private SourceBaseSettings filledSettings;
         #endregion
 
         #region Event Handlers
@@ -63,7 +65,11 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
                 // switches and dropdowns then edit the cached object.
                 SourceBaseSettings = CacheSourceBaseSettings;
             }
-            FillSource();
+            if (CustomSource == null || !ReferenceEquals(filledSettings, SourceBaseSettings))
+            {
+                filledSettings = SourceBaseSettings;
+                FillSource();
+            }
         }
 
         /// <summary>
@@ -145,8 +151,8 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
         /// </summary>
         private void FillSource()
         {
-            // Rebuilt from scratch on every parameter pass, so rows typed in but not yet written
-            // back to SourceBaseSettings are replaced whenever the parent re-renders.
+            // Rebuilt from scratch, so OnParametersSet calls this only for a new settings instance
+            // and rows added or deleted here survive a parent re-render.
             CustomSource = new List<PelvevanComboBoxModel>();
             // A chosen variable with an id column wins over any stored options: in that case the
             // custom rows stay empty and only the lookup columns are loaded.
