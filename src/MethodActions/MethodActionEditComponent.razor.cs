@@ -1402,7 +1402,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodActions
         {
             if (isSave)
             {
-                NodeGraphEditorState.SaveAction(navigateAction.ActionId);
+                NodeGraphEditorState.SaveAction(MethodAction.ActionId);
             }
 
             NodeGraphEditorState.CloseEditPopup(MethodAction.ActionId);
