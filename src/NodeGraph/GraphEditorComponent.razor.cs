@@ -83,6 +83,11 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
         private readonly HashSet<ActionDebugHandler> subscribedActionDebugHandlers = new HashSet<ActionDebugHandler>();
 
         /// <summary>
+        /// The sub action handlers whose breakpoint events this component is subscribed to.
+        /// </summary>
+        private readonly HashSet<ActionHandler> subscribedSubActionHandlers = new HashSet<ActionHandler>();
+
+        /// <summary>
         /// Gets or sets the user service instance for accessing user details.
         /// </summary>
         [Inject]
@@ -528,6 +533,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
 
             // Subscribe to breakpoint hit from the sub action handler
             this.subscribedSubActionHandler = subActionHandler;
+            this.subscribedSubActionHandlers.Add(subActionHandler);
             this.subscribedSubActionDebugHandler = this.ActionDebugHandler;
             subActionHandler.OnBreakpointHit += this.OnSubActionBreakpointHit;
 
@@ -589,6 +595,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
 
             // Restore the parent's action debug handler
             this.ActionDebugHandler = this.ActionDebugHandler!.Parent!;
+            this.subscribedSubActionDebugHandler = this.ActionDebugHandler;
 
             await this.InvokeAsync(this.StateHasChanged);
 
@@ -625,35 +632,14 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
             // example "Send Mail" gives "newSendMail". This cast assumes every dragged node graph
             // item also implements IAction.
             actionGraph.Name = ("new" + graph.DisplayName).Replace(" ", string.Empty);
+            string baseName = actionGraph.Name;
             int i = 1;
-            // The nodes are scanned once in list order and the counter only grows on a match. For
-            // example, with nodes "newX" and "newX1", the name becomes "newX1" at the first node
-            // and then "newX2" at the second. A node matching an earlier candidate that appears
-            // before the match that produced it is not checked again, so uniqueness depends on the
-            // order of the list.
-            foreach (var itm in this.NodeGraphEditorState.Nodes)
+            // The counter grows until no existing node has the candidate name. For example, with
+            // nodes "newX" and "newX1", the name becomes "newX2" whatever the order of the list.
+            while (this.NodeGraphEditorState.Nodes.Any(itm => itm.Name == actionGraph.Name))
             {
-                // If the display name is empty the name is just "new", which is never empty, so
-                // this check only guards against a Name setter that changes the value.
-                if (!string.IsNullOrEmpty(actionGraph.Name))
-                {
-                    if (itm.Name == actionGraph.Name)
-                    {
-                        if (i > 1)
-                        {
-                            // When a second or later duplicate is found, the digit appended on the
-                            // previous match is stripped before the next counter is appended, so
-                            // "newX1" becomes "newX2" rather than "newX12". Only one trailing
-                            // character is removed, so from ten onward the previous counter has
-                            // two digits and one of them is left behind. The length used is that
-                            // of the untrimmed name.
-                            actionGraph.Name = actionGraph.Name.Trim().Remove(actionGraph.Name.Length - 1);
-                        }
-
-                        actionGraph.Name += $"{i}";
-                        i++;
-                    }
-                }
+                actionGraph.Name = baseName + $"{i}";
+                i++;
             }
         }
 
@@ -680,9 +666,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
                 item.OnActionFinished -= this.OnActionFinished;
             }
 
-            if (this.subscribedSubActionHandler != null)
+            foreach (var item in this.subscribedSubActionHandlers)
             {
-                this.subscribedSubActionHandler.OnBreakpointHit -= this.OnSubActionBreakpointHit;
+                item.OnBreakpointHit -= this.OnSubActionBreakpointHit;
             }
 
             // Cancelling on dispose stops a running debug action from staying paused after the
