@@ -1030,7 +1030,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
         {
             await SavePositions();
             MainAction = NodeGraphEditState.MainAction as IAction;
-            if (IsActionNameValid(saveAsActionName))
+            if (IsActionNameValid(saveAsActionName) && !IsCurrentActionName(saveAsActionName))
             {
                 var savedAsAction = await actionService.SaveAs(Solution, MainAction, saveAsActionName);
                 if (savedAsAction != null)
@@ -1044,6 +1044,18 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
                 }
             }
             StateHasChanged();
+        }
+
+        private bool IsCurrentActionName(string actionName)
+        {
+            var storedName = solutionService.GetSolutionConfigurations(Solution).Actions.FirstOrDefault(a => a.ActionId == MainAction.ActionId)?.Name;
+            if (storedName == null || storedName.ToLower().Trim() != actionName.ToLower().Trim())
+            {
+                return false;
+            }
+
+            error = "Duplicated Name";
+            return true;
         }
 
         private string searchField;
