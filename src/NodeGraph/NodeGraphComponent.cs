@@ -522,6 +522,10 @@ public class NodeGraphComponent : PelvevanSolutionComponentBase, IDisposable
                 jsRunTime.InvokeVoidAsync("DrawLine", this.NodeGraph.Id, ccac.Id, "OutputSecond");
             }
         }
+        if (NodeGraph is ITripleExitAction tExitAction && tExitAction.ThirdAction is INodeGraph thirdNode)
+        {
+            jsRunTime.InvokeVoidAsync("DrawLine", this.NodeGraph.Id, thirdNode.Id, "OutputThird");
+        }
         this.NodeGraph.NeedsLineDrawing = false;
     }
 
