@@ -219,8 +219,8 @@ public class QuadStateMethodActionButtons : PelvevanSolutionComponentBase
     }
 
     /// <summary>
-    /// Changes Value only locally and opens the popup; the parent hears of "Method" once a method
-    /// is picked in MethodSelected.
+    /// Opens the popup; a reactivated earlier method is reported to the parent at once, otherwise
+    /// Value changes only locally and the parent hears of "Method" once a method is picked in MethodSelected.
     /// </summary>
     private void MethodButtonSelect()
     {
@@ -230,6 +230,8 @@ public class QuadStateMethodActionButtons : PelvevanSolutionComponentBase
         if (MethodCallerAction != null && !string.IsNullOrEmpty(MethodCallerAction.MethodId))
         {
             MethodCallerAction.IsActive = true;
+            MethodCallerActionChanged.InvokeAsync(MethodCallerAction);
+            ValueChanged.InvokeAsync(Value);
         }
         isMethodSelected = true;
         showMethods = true;
