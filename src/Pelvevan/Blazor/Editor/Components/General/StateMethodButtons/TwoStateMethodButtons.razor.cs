@@ -175,7 +175,7 @@ namespace Pelvevan.Blazor.Editor.Components.General.StateMethodButtons
             // the property is found, the list holds only its data type. When it isn't, the list
             // stays empty and no return-type filter values are produced.
             ReturnTypes = new List<string>();
-            var Projection = BSE.BaseEntities.First();
+            var Projection = BSE.BaseEntities.FirstOrDefault();
 
             if (Projection == null)
                 return;
