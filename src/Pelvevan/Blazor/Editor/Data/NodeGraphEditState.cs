@@ -768,12 +768,12 @@ namespace Pelvevan.Blazor.Editor.Data
             VariableInUseBasicMetas(retunAction, variable, ref usedVariableActionPairs, newVariableName, false);
         }
         /// <summary>
-        /// The TargetIdentifier check runs before VariableInUseBasicMetas here. On a first visit,
-        /// TryGetValue finds no entry yet, so this action's tokens are only matched if an earlier
-        /// pass already recorded passing types for it.
+        /// VariableInUseBasicMetas runs first, so the passing types are recorded before the
+        /// TargetIdentifier and where-constraint tokens are matched.
         /// </summary>
         private void IsVariableInUse(GetEntityAction getEntityAction, ActionVariableMeta variable, ref Dictionary<IAction, List<string>> usedVariableActionPairs, string newVariableName)
         {
+            VariableInUseBasicMetas(getEntityAction, variable, ref usedVariableActionPairs, newVariableName, false);
             // An empty TargetIdentifier is skipped because there are no tokens to scan.
             if (!string.IsNullOrEmpty(getEntityAction.TargetIdentifier.Value))
             {
@@ -808,7 +808,6 @@ namespace Pelvevan.Blazor.Editor.Data
                     }
                 }
             }
-            VariableInUseBasicMetas(getEntityAction, variable, ref usedVariableActionPairs, newVariableName, false);
         }
 
         private void IsVariableInUse(GetEntityListAction getEntityListAction, ActionVariableMeta variable, ref Dictionary<IAction, List<string>> usedVariableActionPairs, string newVariableName)
@@ -1073,14 +1072,12 @@ namespace Pelvevan.Blazor.Editor.Data
             VariableInUseBasicMetas(navigationAction, variable, ref usedVariableActionPairs, newVariableName, false);
         }
         /// <summary>
-        /// Only the first OR group that has a non-null Constraint list is scanned. The flag is set
-        /// after its first constraint, so the loop breaks once that group has finished. Groups
-        /// whose Constraint is null are skipped without stopping the search.
+        /// Every OR group that has a non-null Constraint list is scanned. Groups whose Constraint
+        /// is null are skipped.
         /// </summary>
         private void IsVariableInUse(IfAction ifAction, ActionVariableMeta variable, ref Dictionary<IAction, List<string>> usedVariableActionPairs, string newVariableName)
         {
             VariableInUseBasicMetas(ifAction, variable, ref usedVariableActionPairs, newVariableName, false);
-            bool done = false;
             foreach (ConstraintsEditModel constraints in ifAction.OrConstraint)
             {
                 if(constraints.Constraint is not null)
@@ -1098,11 +1095,6 @@ namespace Pelvevan.Blazor.Editor.Data
                                 }
                             }
                         }
-                        done = true;
-                    }
-                    if(done)
-                    {
-                        break;
                     }
                 }
             }
@@ -1239,8 +1231,8 @@ namespace Pelvevan.Blazor.Editor.Data
         /// Looks for $$...$$ tokens in a parameter value that contain the variable name and whose
         /// prefix (Cascaded:, Parameter:, Index:) matches a passing type already recorded for the
         /// action. A token counts only if the action receives the variable that way, so callers
-        /// must have run VariableInUseBasicMetas first. Matching is a substring test, so a name
-        /// that is part of a longer name inside a token also matches.
+        /// must have run VariableInUseBasicMetas first. The name must follow a colon and not be
+        /// followed by another word character, so a longer name that contains it does not match.
         /// </summary>
         private bool IsVariableInActionParameters(string parameterValue, string variableName, List<string> passingTypes)
         {
@@ -1251,7 +1243,7 @@ namespace Pelvevan.Blazor.Editor.Data
             MatchCollection matchCollection = regex.Matches(parameterValue);
             foreach (var item in matchCollection)
             {
-                if (item.ToString().Contains(variableName))
+                if (Regex.IsMatch(item.ToString(), ":" + Regex.Escape(variableName) + "(?!\\w)"))
                 {
                     if (item.ToString().Contains("Cascaded:") && passingTypes.Any(p => p.Contains("IncomingCascaded")))
                     {
@@ -1284,29 +1276,34 @@ namespace Pelvevan.Blazor.Editor.Data
             MatchCollection matchCollection = regex.Matches(parameterValue);
             foreach (var item in matchCollection)
             {
-                if (item.ToString().Contains(variableName))
+                if (Regex.IsMatch(item.ToString(), ":" + Regex.Escape(variableName) + "(?!\\w)"))
                 {
                     if (item.ToString().Contains("Cascaded:") && passingTypes.Any(p => p.Contains("IncomingCascaded")))
                     {
                         // String.Replace swaps every occurrence of this exact token text in the
                         // value, not just the first one. Only the first matching token is handled,
                         // because the loop breaks right after.
-                        modifiedParameterValue = parameterValue.Replace(item.ToString(), "$$Cascaded:" + newVariableName + "$$");
+                        modifiedParameterValue = parameterValue.Replace(item.ToString(), RenameInToken(item.ToString(), "Cascaded:", variableName, newVariableName));
                         break;
                     }
                     if (item.ToString().Contains("Parameter:") && passingTypes.Any(p => p.Contains("IncomingVariable")))
                     {
-                        modifiedParameterValue = parameterValue.Replace(item.ToString(), "$$Parameter:" + newVariableName + "$$");
+                        modifiedParameterValue = parameterValue.Replace(item.ToString(), RenameInToken(item.ToString(), "Parameter:", variableName, newVariableName));
                         break;
                     }
                     if (item.ToString().Contains("Index:") && passingTypes.Any(p => p.Contains("IncomingIndex")))
                     {
-                        modifiedParameterValue = parameterValue.Replace(item.ToString(), "$$Index:" + newVariableName + "$$");
+                        modifiedParameterValue = parameterValue.Replace(item.ToString(), RenameInToken(item.ToString(), "Index:", variableName, newVariableName));
                         break;
                     }
                 }
             }
             return modifiedParameterValue;
+        }
+
+        private static string RenameInToken(string token, string prefix, string variableName, string newVariableName)
+        {
+            return Regex.Replace(token, Regex.Escape(prefix + variableName) + "(?!\\w)", m => prefix + newVariableName);
         }
         #endregion
 
