@@ -54,6 +54,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.SetVariableActions
             {
                 ArrayVariableItem.IsUpdate = false;
                 ArrayVariableItem.ArrayOperatorType = SetListVariableOperator.Insert;
+                tabItemIndex = 0;
             }));
             builder.AddAttribute(6, "class", "btn " + (ArrayVariableItem.IsUpdate ? "btn-outline-secondary" : "btn-secondary"));
             builder.AddContent(7, "Create");
@@ -85,7 +86,13 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.SetVariableActions
             // SelectedItem is fed from tabItemIndex and written back on change so the chosen tab
             // survives re-renders triggered by the mode buttons.
             builder.AddAttribute(18, "SelectedItem", tabItemIndex);
-            builder.AddAttribute(19, "SelectedItemChanged", EventCallback.Factory.Create<int>(this, value => tabItemIndex = value));
+            builder.AddAttribute(19, "SelectedItemChanged", EventCallback.Factory.Create<int>(this, value =>
+            {
+                tabItemIndex = value;
+                ArrayVariableItem.ArrayOperatorType = value == 1 ? SetListVariableOperator.Update
+                    : value == 2 ? SetListVariableOperator.Delete
+                    : SetListVariableOperator.Insert;
+            }));
             builder.AddAttribute(20, "ChildContent", (RenderFragment)BuildTabs);
             builder.CloseComponent();
             builder.CloseElement();
