@@ -151,7 +151,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.SetVariableActions
                                 // during rendering, so the loop above is never modified while it
                                 // enumerates. The event callback triggers a re-render that drops
                                 // the row.
-                                __builder4.AddAttribute(57, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => SetVariableAction.Items.Remove(item)));
+                                __builder4.AddAttribute(57, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => RemoveVariable(item)));
                                 __builder4.AddMarkupContent(58, "<i class=\"fas fa-trash text-danger\"></i>");
                                 __builder4.CloseElement();
                                 __builder4.CloseElement();
@@ -411,6 +411,23 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.SetVariableActions
         {
             isNewVariable = false;
             selectedItem = variable;
+        }
+
+        /// <summary>
+        /// Removes an item and closes its form if that form is the one shown.
+        /// </summary>
+        private void RemoveVariable(ISetVariableItem variable)
+        {
+            SetVariableAction.Items.Remove(variable);
+            if (variable == selectedItem)
+                selectedItem = null;
+            if (isNewVariable &&
+                ((variableTypes == VariableTypes.Text && variable == textVariableItem) ||
+                 (variableTypes == VariableTypes.Number && variable == numberVariableItem) ||
+                 (variableTypes == VariableTypes.DateTime && variable == dateTimeVariableItem) ||
+                 (variableTypes == VariableTypes.Boolean && variable == booleanVariableItem) ||
+                 (variableTypes == VariableTypes.Array && variable == arrayVariableItem)))
+                isNewVariable = false;
         }
 
         /// <summary>
