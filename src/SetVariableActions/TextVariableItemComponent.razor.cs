@@ -229,12 +229,11 @@ public class TextVariableItemComponent : PelvevanSolutionComponentBase
 
     private void OnOperationTypeSelect(SelectEventArgs<string> args, SetTextVariableOperator op)
     {
-        // Choosing "replace" adds two more inputs to whatever the operator already holds. An
-        // operator made by AddOperator already has two, so it ends up with four, and choosing
-        // replace again adds two each time. Any other type clears the list, so switching away from
-        // replace and back leaves exactly two.
+        // Choosing "replace" resets the operator to exactly two inputs, however many it held
+        // before. Any other type clears the list.
         if (args.ItemData.ToLower() == "replace")
         {
+            op.AdditionalInputs.Clear();
             op.AdditionalInputs.Add(new PelvevanParameter());
             op.AdditionalInputs.Add(new PelvevanParameter());
         }
