@@ -187,6 +187,8 @@ public class UpdateActionEditComponent : PelvevanSolutionComponentBase
         // Choosing the already selected entity changes nothing, so drafted parameters are kept.
         if (SelectedSource == null || SelectedSource.Name != businessEntityModel.Name)
         {
+            if (SelectedSource != null)
+                sourceInitial = false;
             SelectedSource = businessEntityModel; ;
             UpdateAction.TargetName = businessEntityModel.Name;
             if (UpdateAction.TargetIdentifier == null)
@@ -194,8 +196,8 @@ public class UpdateActionEditComponent : PelvevanSolutionComponentBase
             if (UpdateAction.UpdateParameters == null)
                 UpdateAction.UpdateParameters = new PelvevanParameters();
 
-            // The first selection keeps loaded parameters; any later change of entity resets them,
-            // since they referred to the old entity's fields.
+            // A first selection with no entity resolved keeps loaded parameters; any change away from
+            // a previous entity resets them, since they referred to the old entity's fields.
             if (!sourceInitial)
             {
                 UpdateAction.UpdateParameters= new PelvevanParameters();
