@@ -156,6 +156,7 @@ public class UpdateEntityFormActionEditPopup : PelvevanSolutionComponentBase
         if (!string.IsNullOrEmpty(UpdateEntityFormAction.TargetName))
         {
             SelectedSource = BusinessEntityEs.Get(Solution, UpdateEntityFormAction.TargetName);
+            sourceInitial = SelectedSource == null;
         }
     }
 
