@@ -21,9 +21,14 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.Variables
     {
         /// <summary>
         /// Holds the text typed into whichever row is being edited. It is shared by all rows, so
-        /// opening a second row for editing carries over text typed in the first.
+        /// a row confirmed without typing into it starts from its own name (see newNameOf).
         /// </summary>
         private string newName = "";
+
+        /// <summary>
+        /// The row whose text newName holds.
+        /// </summary>
+        private ActionVariableMeta? newNameOf;
         
         [Inject]
         private SfDialogService? dialogService { get; set; }
@@ -129,9 +134,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.Variables
                 {
                     // The new full name is made by replacing the display name inside VariableName.
                     // For example, VariableName "step1.total" with Name "total" and newName "sum"
-                    // gives "step1.sum". Every occurrence of Name is replaced, not just the last
-                    // one.
-                    var newVariableName = av.VariableName.Replace(av.Name, newName);
+                    // gives "step1.sum". Only the last occurrence of Name is replaced.
+                    var nameIndex = av.VariableName.LastIndexOf(av.Name, System.StringComparison.Ordinal);
+                    var newVariableName = nameIndex < 0 ? av.VariableName : av.VariableName.Substring(0, nameIndex) + newName + av.VariableName.Substring(nameIndex + av.Name.Length);
                     // Passing the new name lets the action rewrite the references. The result is
                     // not used here.
                     var usedVariables = Action.VariableNameIsInUse(av.VariableName, newVariableName);
@@ -206,11 +211,11 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.Variables
                     builder.OpenElement(6, "td");
                     builder.AddAttribute(7, "style", "vertical-align:middle; width:150px");
                     builder.OpenComponent<SfTextBox>(8);
-                    // The box starts from the stored name, but newName is not seeded here. Until
-                    // the user types, newName still holds whatever text came before.
+                    // The box starts from the stored name. Typing records the row, so confirming a
+                    // row that was not typed into keeps its name.
                     builder.AddComponentParameter(9, "Value", avMeta.Name);
                     builder.AddComponentParameter(10, "Enabled", avMeta.CanEditName);
-                    builder.AddComponentParameter(11, "Input", EventCallback.Factory.Create<InputEventArgs>(this, InputHandler));
+                    builder.AddComponentParameter(11, "Input", EventCallback.Factory.Create<InputEventArgs>(this, args => { newNameOf = avMeta; InputHandler(args); }));
                     builder.CloseComponent();
                     builder.CloseElement();
 
@@ -222,7 +227,12 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.Variables
                     {
                         builder.OpenElement(14, "button");
                         builder.AddAttribute(15, "class", "btn btn-sm");
-                        builder.AddAttribute(16, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RenameHandler(avMeta, false)));
+                        builder.AddAttribute(16, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+                        {
+                            if (newNameOf != avMeta)
+                                newName = avMeta.Name;
+                            RenameHandler(avMeta, false);
+                        }));
                         builder.AddMarkupContent(17, "<i class=\"fas fa-check text-success\"></i>");
                         builder.CloseElement();
                         builder.AddMarkupContent(18, " ");
