@@ -79,9 +79,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.Variables
             if (ShowBusinessEntitySelector)
             {
                 builder.OpenComponent<BusinessEntityDropDownComponent>(2);
-                // Picking a record type replaces BusinessEntity directly; the dropdowns below then
-                // list that type's entries.
-                builder.AddComponentParameter(3, "OnEditModelSelect", EventCallback.Factory.Create<BusinessEntityEditModel>(this, bse => BusinessEntity = bse));
+                // Picking a record type replaces BusinessEntity and clears the earlier selections;
+                // the dropdowns below then list that type's entries.
+                builder.AddComponentParameter(3, "OnEditModelSelect", EventCallback.Factory.Create<BusinessEntityEditModel>(this, bse => OnSelectBusinessEntity(bse)));
                 builder.AddComponentParameter(4, "CssString", "inline-css");
                 builder.AddComponentParameter(5, "Value", businessEntityName);
                 builder.AddComponentParameter(6, "ValueChanged", EventCallback.Factory.Create<string>(this, newValue => businessEntityName = newValue));
@@ -233,7 +233,22 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.Variables
 
         void OnSelectBusinessEntity(BusinessEntityEditModel businessEntity)
         {
+            // The dropdown reports its preset entity on load; that keeps the parsed path.
+            if (businessEntity != null && businessEntity.Name == BusinessEntity?.Name)
+            {
+                return;
+            }
             BusinessEntity = businessEntity;
+            if (businessEntity != null)
+            {
+                businessEntityName = businessEntity.Name;
+            }
+            businessEntityValue = "";
+            attributeValue = "";
+            propertyName = "";
+            propertyValue = "";
+            Property = null;
+            GetResultString();
         }
 
         Property Property;
@@ -317,6 +332,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.Variables
         void FirstDropdownSelect(SelectEventArgs<string> args)
         {
             businessEntityValue = args.ItemData;
+            attributeValue = "";
+            propertyName = "";
+            propertyValue = "";
             GetResultString();
         }
 
@@ -381,7 +399,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.Variables
                         // "Order.Attributes.UiName".
                         if (attributeValue.Contains("Name"))
                         {
-                            _value = _value + "." + (attributeValue.ToLower().Contains("ui") ? "UiName" : "Name" );
+                            _value = _value + "." + (attributeValue.StartsWith("UiName") ? "UiName" : "Name" );
                         }
                         else
                         {
@@ -512,19 +530,24 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.Variables
 
                     }
 
-                    // Four tokens are a field plus a detail. Unlike the three-token branch this
-                    // does not check for a missing field, and the type lookup below calls
+                    // Four tokens are a field plus a detail. As in the three-token branch a
+                    // missing field clears the field and detail, and the type lookup below calls
                     // GetBaseProperty again.
                     if (token.Count() == 4)
                     {
                         propertyName = token[2];
                         Property = BusinessEntity.GetBaseProperty(propertyName);
                         propertyValue = token[3];
+                        if (Property == null)
+                        {
+                            propertyName = "";
+                            propertyValue = "";
+                        }
 
                         // valueType is only set to ByteArray here so the file type dropdown
                         // appears for a parsed binary field; other types keep their earlier value
                         // until GetResultString runs.
-                        if (getPropertyValueType(propertyName) == ActionVariableTypes.ByteArray)
+                        else if (getPropertyValueType(propertyName) == ActionVariableTypes.ByteArray)
                         {
                             valueType = ActionVariableTypes.ByteArray;
                         }
