@@ -224,6 +224,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.UpdateEntityListActions
             if (!string.IsNullOrEmpty(UpdateEntityListAction.TargetName))
             {
                 SelectedSource = BusinessEntityEs.Get(Solution, UpdateEntityListAction.TargetName);
+                sourceInitial = SelectedSource == null;
             }
         }
 
