@@ -1,7 +1,9 @@
 using AngleSharp.Dom;
 using Bunit;
+using Microsoft.AspNetCore.Components.Forms;
 using Pelvevan.Blazor.Editor.Data;
 using Pelvevan.Models.Actions;
+using Pelvevan.Models.EditModel.CopyAction;
 using Pelvevan.Services.EditorServices;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
@@ -128,5 +130,25 @@ public class EntityDataEditorTests : EditorTestBase
         var inputTypes = Select(popup, "Regex");
         inputTypes.Change(OptionValue(inputTypes, "Regex"));
         Assert.Equal(DataParserInputTypes.Regex, action.InputType);
+    }
+
+    [Fact]
+    public void Delete_list_editor_keeps_stored_constraints_on_open_and_clears_them_on_a_controller_switch()
+    {
+        var action = new DeleteEntityListAction { TargetName = "Customers", WhereConstraints = new ConstraintsEditModel() };
+        action.WhereConstraints.Constraint.Add(new ConstraintEditModel { PropertyName = "Email" });
+        var popup = OpenPopup(action);
+        Assert.Equal("Email", action.WhereConstraints.Constraint.Single().PropertyName);
+
+        Select(popup, "Orders").Change("Orders");
+        Assert.Empty(action.WhereConstraints.Constraint);
+    }
+
+    [Fact]
+    public void Convertor_image_preview_stays_empty_when_the_uploaded_image_is_too_large()
+    {
+        var popup = OpenPopup(new ConvertorAction { OutputType = ConvertorOutputType.Image, FileName = "photo.png" });
+        popup.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[600_000], "big.png"));
+        Assert.Contains("Please select image to show preview", popup.Markup);
     }
 }

@@ -124,4 +124,32 @@ public class ExportImportTests : EditorTestBase
         Assert.True(MethodBox().HasAttribute("checked"));
         Assert.False(MethodBox().HasAttribute("disabled"));
     }
+
+    [Fact]
+    public void Export_of_an_action_calling_a_method_the_solution_lacks_goes_on_to_the_file_information()
+    {
+        var configurations = GetService<ISolutionService>().GetSolutionConfigurations(Solution);
+        configurations.Actions.Single(a => a.Name == "GreetCustomer").GetChildrenOfType<MethodCallerAction>().Single().MethodId = "gone";
+        GetService<ISolutionService>().SaveSolutionConfigurations(Solution, configurations);
+        var page = RenderInSolution<MainActionPage>();
+
+        ClickButton(page, "Export");
+        Row(page, "GreetCustomer").Click();
+        ClickButton(page, "Next");
+
+        Assert.Contains("File Information", page.Find(".e-dialog").TextContent);
+    }
+
+    [Fact]
+    public void Clicking_an_action_checkbox_ticks_the_action()
+    {
+        var page = RenderInSolution<MainActionPage>();
+        IElement ActionBox() => Row(page, "DailyDiscountCheck").QuerySelector("input[type=checkbox]");
+
+        ClickButton(page, "Export");
+        ActionBox().Click();
+        ActionBox().Change(true);
+
+        Assert.True(ActionBox().HasAttribute("checked"));
+    }
 }

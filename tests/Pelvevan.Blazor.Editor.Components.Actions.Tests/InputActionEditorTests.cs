@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Pelvevan.Blazor.Editor.Data;
 using Pelvevan.Models.Actions;
 using Pelvevan.Services;
+using Syncfusion.Blazor.Popups;
 
 namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 
@@ -133,5 +134,25 @@ public class InputActionEditorTests : EditorTestBase
 
         var settings = Assert.IsType<SourceBaseSettings>(Assert.Single(input.InputParameters).InputSettings);
         Assert.Equal(new Dictionary<string, string> { ["r"] = "Red", ["g"] = "Green" }, settings.OptionsList);
+    }
+
+    [Fact]
+    public void A_new_drag_after_a_row_is_deleted_shows_the_drop_zones()
+    {
+        var input = new InputAction { Name = "Ask" };
+        input.InputParameters.AddRange(new[] { "A", "B", "C" }.Select(n => new InputActionParameter { Name = n }));
+        var dialogs = Render<SfDialogProvider>();
+        var popup = OpenPopup(input);
+        IElement Row(string name) => popup.FindAll("table.table-striped tbody tr").First(r => r.Children[0].TextContent == name);
+
+        Row("A").DragStart();
+        Row("C").DragOver();
+        Row("C").DragEnd();
+        Row("B").QuerySelector("button:has(.fa-trash)").Click();
+        dialogs.WaitForAssertion(() => dialogs.FindAll(".e-dialog button").Single(b => b.TextContent.Trim() == "OK").Click());
+        popup.WaitForAssertion(() => Assert.Equal(2, popup.FindAll("table.table-striped tbody tr").Count));
+        Row("A").DragStart();
+
+        Assert.Single(popup.FindAll("tr.drop-zone"));
     }
 }

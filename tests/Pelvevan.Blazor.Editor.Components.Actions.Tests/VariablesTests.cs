@@ -90,6 +90,19 @@ public class VariablesTests : EditorTestBase
     }
 
     [Fact]
+    public void Rename_of_a_name_found_in_its_prefix_rewrites_only_the_name()
+    {
+        owner.OutgoingCascadedVariablesMeta[0].Name = "Cas";
+        toast.Message.Value = "x $$Cascaded:Cas$$";
+        var popup = OpenDialog();
+
+        Rename(popup, "Sum");
+        Press(popup, "Rename");
+
+        Assert.Equal("x $$Cascaded:Sum$$", toast.Message.Value);
+    }
+
+    [Fact]
     public void Entity_variable_selector_builds_the_path_and_selects_the_variable()
     {
         var customer = new ActionVariableMeta(main) { Name = "Cust", Type = ActionVariableTypes.BusinessEntity, BusinessEntityName = "Customer" };
