@@ -59,6 +59,46 @@ public class DebuggerTests : EditorTestBase
         graph.WaitForAssertion(() => Assert.Empty(graph.FindAll(".debug-info")), TimeSpan.FromSeconds(5));
     }
 
+    [Fact]
+    public async Task Stepping_out_of_a_method_called_from_a_stepped_into_method_stops_in_that_method_and_continue_finishes()
+    {
+        var actions = GetService<IActionService>();
+        var noop = new MethodAction { Name = "Noop", Action = new ReturnAction { Name = "NoopReturn" } };
+        await actions.SaveAction(Solution, noop);
+        var discount = (MethodAction)LoadAction("CalculateDiscount");
+        discount.Action!.Action = new MethodCallerAction { Name = "CallNoop", MethodId = noop.ActionId, MethodName = "Noop", Action = discount.Action.Action };
+        await actions.SaveAction(Solution, discount);
+
+        var graph = RenderInSolution<GraphEditorComponent>(p => p.Add(x => x.Action, LoadAction("PriceOrder")));
+        graph.FindAll("button").Single(b => b.TextContent.Trim() == "Debug").Click();
+        graph.Find($".graph-node[id='sample-19-MethodCallerAction'] .break-point .right div").Click(); // PreAction
+        graph.FindAll("button").Single(b => b.TextContent.Trim() == "Start").Click();
+        graph.WaitForElement("input[type=number]", TimeSpan.FromSeconds(5)).Change("4");
+        graph.FindAll("button").First(b => b.TextContent.Trim() == "Save").Click();
+        void AtStop() => graph.WaitForAssertion(() => Assert.False(graph.Find(".debug-footer button[title='Continue']").HasAttribute("disabled")), TimeSpan.FromSeconds(5));
+
+        AtStop();
+        Step(graph, "Next Step");
+        AtStop();
+        Step(graph, "Step in"); // into CalculateDiscount
+        AtStop();
+        while (graph.FindAll(".debug-footer button[title='Step in']").Count == 0)
+        {
+            Step(graph, "Next Step");
+            AtStop();
+        }
+        Assert.Contains("CallNoop", graph.Find(".debug-info").TextContent);
+        Step(graph, "Step in");
+        graph.WaitForAssertion(() => Assert.NotNull(graph.Find($".graph-node[id='{noop.ActionId}']")), TimeSpan.FromSeconds(5));
+        AtStop();
+
+        Step(graph, "Step out");
+        graph.WaitForAssertion(() => Assert.NotNull(graph.Find(".graph-node[id='sample-01-MethodAction']")), TimeSpan.FromSeconds(5));
+        AtStop();
+        Step(graph, "Continue");
+        graph.WaitForAssertion(() => Assert.Empty(graph.FindAll(".debug-info")), TimeSpan.FromSeconds(5));
+    }
+
     /// <summary>Runs an action on a handler from the action service, answering every stop as the queue says.</summary>
     private sealed class Run
     {
