@@ -597,7 +597,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
                         content.OpenElement(4, "div");
                         content.AddAttribute(5, "style", "max-height: calc(80vh - 110px); overflow: auto;");
                         content.OpenComponent<CodeBlock>(6);
-                        content.AddComponentParameter(7, "Language", (CodeLanguage)9);
+                        content.AddComponentParameter(7, "Language", CodeLanguage.Yaml);
                         content.AddComponentParameter(8, "Code", yamlSpecification);
                         content.AddComponentParameter(9, "EnableLineNumbers", true);
                         content.CloseComponent();

@@ -1,6 +1,5 @@
 // Stand-in for the Brism highlighter's CodeLanguage: the language a CodeBlock shows. The stand-in
 // does not highlight; the language only becomes a "language-..." class on the code element.
-// Yaml is 9 because a caller (NewActionItems) passes (CodeLanguage)9 for YAML text.
 namespace Brism
 {
     public enum CodeLanguage
