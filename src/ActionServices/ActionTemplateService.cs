@@ -33,13 +33,12 @@ public class ActionTemplateService : IActionTemplateService
             return OfficeTemplateRenderer.GetParameterNames(fullTemplatePath);
         }
 
-        // The variable holds the file's text, not a path; unknown extensions still read the file
-        // before yielding an empty list.
-        var templatePath = System.IO.File.ReadAllText(fullTemplatePath);
+        // Unknown extensions still read the file before yielding an empty list.
+        var fileContent = System.IO.File.ReadAllText(fullTemplatePath);
         return Path.GetExtension(selectedFile).ToLowerInvariant() switch
         {
-            ".cshtml" => GetCshtmlFileParameters(templatePath),
-            ".json" or ".html" or ".xml" => GetPlaceholderParameters(templatePath),
+            ".cshtml" => GetCshtmlFileParameters(fileContent),
+            ".json" or ".html" or ".xml" => GetPlaceholderParameters(fileContent),
             _ => new List<string>()
         };
     }
