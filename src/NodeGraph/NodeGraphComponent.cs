@@ -518,8 +518,8 @@ public class NodeGraphComponent : PelvevanSolutionComponentBase, IDisposable
             {
                 // SecondAction is assumed to also be an INodeGraph, since its Id is read without a
                 // null check.
-                var ccac = dExitAction.SecondAction as INodeGraph;
-                jsRunTime.InvokeVoidAsync("DrawLine", this.NodeGraph.Id, ccac.Id, "OutputSecond");
+                var secondNode = dExitAction.SecondAction as INodeGraph;
+                jsRunTime.InvokeVoidAsync("DrawLine", this.NodeGraph.Id, secondNode.Id, "OutputSecond");
             }
         }
         if (NodeGraph is ITripleExitAction tExitAction && tExitAction.ThirdAction is INodeGraph thirdNode)
