@@ -105,44 +105,44 @@ public class ActionCardIconListComponent : PelvevanSolutionComponentBase
     /// </summary>
     private bool IsEntityActionSuppressError()
     {
-        if (Action is GetEntityAction suppressError1)
+        if (Action is GetEntityAction getEntityAction)
         {
-            return suppressError1.SuppressError;
+            return getEntityAction.SuppressError;
         }
 
-        if (Action is GetEntityListAction suppressError2)
+        if (Action is GetEntityListAction getEntityListAction)
         {
-            return suppressError2.SuppressError;
+            return getEntityListAction.SuppressError;
         }
 
-        if (Action is UpdateEntityAction suppressError3)
+        if (Action is UpdateEntityAction updateEntityAction)
         {
-            return suppressError3.SuppressError;
+            return updateEntityAction.SuppressError;
         }
 
-        if (Action is UpdateEntityListAction suppressError4)
+        if (Action is UpdateEntityListAction updateEntityListAction)
         {
-            return suppressError4.SuppressError;
+            return updateEntityListAction.SuppressError;
         }
 
-        if (Action is DeleteEntityAction suppressError5)
+        if (Action is DeleteEntityAction deleteEntityAction)
         {
-            return suppressError5.SuppressError;
+            return deleteEntityAction.SuppressError;
         }
 
-        if (Action is DeleteEntityListAction suppressError6)
+        if (Action is DeleteEntityListAction deleteEntityListAction)
         {
-            return suppressError6.SuppressError;
+            return deleteEntityListAction.SuppressError;
         }
 
-        if (Action is GetLookupAction suppressError7)
+        if (Action is GetLookupAction getLookupAction)
         {
-            return suppressError7.SuppressError;
+            return getLookupAction.SuppressError;
         }
 
-        if (Action is CreateEntityAction suppressError8)
+        if (Action is CreateEntityAction createEntityAction)
         {
-            return suppressError8.SuppressError;
+            return createEntityAction.SuppressError;
         }
 
         else return false;
@@ -154,44 +154,44 @@ public class ActionCardIconListComponent : PelvevanSolutionComponentBase
     /// </summary>
     private bool IsEntitySuppressNotification()
     {
-        if (Action is GetEntityAction suppressNotification1)
+        if (Action is GetEntityAction getEntityAction)
         {
-            return suppressNotification1.SuppressNotification;
+            return getEntityAction.SuppressNotification;
         }
 
-        if (Action is GetEntityListAction suppressNotification2)
+        if (Action is GetEntityListAction getEntityListAction)
         {
-            return suppressNotification2.SuppressNotification;
+            return getEntityListAction.SuppressNotification;
         }
 
-        if (Action is UpdateEntityAction suppressNotification3)
+        if (Action is UpdateEntityAction updateEntityAction)
         {
-            return suppressNotification3.SuppressNotification;
+            return updateEntityAction.SuppressNotification;
         }
 
-        if (Action is UpdateEntityListAction suppressNotification4)
+        if (Action is UpdateEntityListAction updateEntityListAction)
         {
-            return suppressNotification4.SuppressNotification;
+            return updateEntityListAction.SuppressNotification;
         }
 
-        if (Action is DeleteEntityAction suppressNotification5)
+        if (Action is DeleteEntityAction deleteEntityAction)
         {
-            return suppressNotification5.SuppressNotification;
+            return deleteEntityAction.SuppressNotification;
         }
 
-        if (Action is DeleteEntityListAction suppressNotification6)
+        if (Action is DeleteEntityListAction deleteEntityListAction)
         {
-            return suppressNotification6.SuppressNotification;
+            return deleteEntityListAction.SuppressNotification;
         }
 
-        if (Action is GetLookupAction suppressNotification7)
+        if (Action is GetLookupAction getLookupAction)
         {
-            return suppressNotification7.SuppressNotification;
+            return getLookupAction.SuppressNotification;
         }
 
-        if (Action is CreateEntityAction suppressNotification8)
+        if (Action is CreateEntityAction createEntityAction)
         {
-            return suppressNotification8.SuppressNotification;
+            return createEntityAction.SuppressNotification;
         }
 
         else return false;
