@@ -457,7 +457,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ExportActions
         {
             // Resets the tooltip so it is cleared once no variable is in use any more.
             inUseVariableMessage = "";
-            var variableMetaList = ((BaseAction)ExportAction).OutgoingCascadedVariablesMeta.Where(x => x.LocalName != "ActionName" && x.LocalName != "ActionDescription");
+            var variableMetaList = ExportAction.OutgoingCascadedVariablesMeta.Where(x => x.LocalName != "ActionName" && x.LocalName != "ActionDescription");
             //error message: when file type has been changed and variable still is in use by another action.
             //change template with file type 
 
@@ -465,7 +465,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ExportActions
             {
                 foreach (var cascadedVariable in variableMetaList)
                 {
-                    var list = ((BaseAction)ExportAction).VariableIsInUse(cascadedVariable);
+                    var list = ExportAction.VariableIsInUse(cascadedVariable);
                     if (list != null && list.Count > 0)
                     {
                         inUseVariableMessage = "Template and File Type cannot be changed because export variables are used by following actions.";
@@ -482,9 +482,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ExportActions
         /// </summary>
         private void UpdateOutputMetadata()
         {
-            var exportResult = ((BaseAction)ExportAction).GetLocalVariables().FirstOrDefault(v => v.LocalName == "ExportResult");
+            var exportResult = ExportAction.GetLocalVariables().FirstOrDefault(v => v.LocalName == "ExportResult");
             if (exportResult == null) return;
-            foreach (var variable in ((BaseAction)ExportAction).OutgoingCascadedVariablesMeta.Where(v => v.LocalName == "ExportResult"))
+            foreach (var variable in ExportAction.OutgoingCascadedVariablesMeta.Where(v => v.LocalName == "ExportResult"))
             {
                 variable.Type = exportResult.Type;
                 variable.TypeString = exportResult.TypeString;

@@ -138,7 +138,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.GetLookupActions
 
         private List<Pelvevan.Models.EditModel.Lookup.LookupAppend> GetAppends()
         {
-            var appends = ((LookupDomainEditModel)selectedLookup.Domain.OleDB).QueryExtensions.Where.Append.ToList();
+            var appends = selectedLookup.Domain.OleDB.QueryExtensions.Where.Append.ToList();
 
             return appends;
         }

@@ -80,7 +80,7 @@ public class MethodSelectionDropdownListComponent : PelvevanSolutionComponentBas
                     templateBuilder.OpenElement(17, "span");
                     templateBuilder.AddAttribute(18, "style", "display:flex;align-items: center;height: 100%;margin-left:.5rem;");
                     templateBuilder.OpenElement(19, "strong");
-                    templateBuilder.AddContent(20, ((BaseAction)context).Name);
+                    templateBuilder.AddContent(20, context.Name);
                     templateBuilder.CloseElement();
                     templateBuilder.CloseElement();
                 }));

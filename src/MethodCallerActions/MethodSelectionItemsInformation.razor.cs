@@ -24,7 +24,7 @@ public class MethodSelectionItemsInformationComponent : PelvevanSolutionComponen
         builder.AddAttribute(5, "class", "name d-flex align-items-center justify-content-center me-2");
         builder.AddAttribute(6, "title", "Name");
         builder.OpenElement(7, "div");
-        builder.AddContent(8, ((BaseAction)MethodAction).Name);
+        builder.AddContent(8, MethodAction.Name);
         builder.CloseElement();
         // The group line is left out entirely when the action has no group name.
         if (!string.IsNullOrEmpty(MethodAction.GroupName))
@@ -39,7 +39,7 @@ public class MethodSelectionItemsInformationComponent : PelvevanSolutionComponen
         }
         builder.OpenElement(14, "div");
         builder.AddAttribute(15, "class", "description ");
-        builder.AddContent(16, ((BaseAction)MethodAction).Description);
+        builder.AddContent(16, MethodAction.Description);
         builder.CloseElement();
         builder.CloseElement();
         builder.AddMarkupContent(17, "\n        ");

@@ -32,7 +32,7 @@ public class MethodCallerActionDebugSettingInfoComponent : PelvevanSolutionCompo
         List<IAction> actions = this.solutionService.GetSolutionConfigurations(base.Solution).Actions.ToList<IAction>();
         // Keeps only MethodAction entries from the solution's actions. Other action kinds can
         // never match MethodId.
-        this.methodActions = Enumerable.ToList<MethodAction>(Enumerable.OfType<MethodAction>((System.Collections.IEnumerable)actions));
+        this.methodActions = Enumerable.ToList<MethodAction>(Enumerable.OfType<MethodAction>(actions));
     }
 
     /// <summary>
@@ -42,7 +42,7 @@ public class MethodCallerActionDebugSettingInfoComponent : PelvevanSolutionCompo
     private string GetMethodName()
     {
         // Only the first match is used if several method actions share an ActionId.
-        MethodAction methodAction = Enumerable.FirstOrDefault<MethodAction>((IEnumerable<MethodAction>)this.methodActions, (Func<MethodAction, bool>)(x => x.ActionId == this.MethodCallerAction.MethodId));
+        MethodAction methodAction = Enumerable.FirstOrDefault<MethodAction>(this.methodActions, x => x.ActionId == this.MethodCallerAction.MethodId);
         return methodAction?.Name;
     }
 
@@ -73,7 +73,7 @@ public class MethodCallerActionDebugSettingInfoComponent : PelvevanSolutionCompo
             // Every row in this loop reuses the same sequence numbers (13–21). Blazor expects
             // sequence numbers to be fixed per source position, not per item, so they must not be
             // made to depend on the loop index.
-            foreach (ActionVariableMeta actionVariableMeta in (IEnumerable<ActionVariableMeta>)this.MethodCallerAction.ReturnParameters)
+            foreach (ActionVariableMeta actionVariableMeta in this.MethodCallerAction.ReturnParameters)
             {
                 __builder.OpenElement(13, "div");
                 __builder.AddAttribute(14, "class", "row-item");
