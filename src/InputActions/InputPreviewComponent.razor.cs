@@ -94,16 +94,14 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
 
         private DateTime GetMin(DateInputSettings dateInputSettings)
         {
-            var temp = dateInputSettings.Min?.DateTimeValue;
             // No configured minimum means the picker allows dates back to DateTime.MinValue.
-            return temp.HasValue ? temp.GetValueOrDefault() : DateTime.MinValue;
+            return dateInputSettings.Min?.DateTimeValue ?? DateTime.MinValue;
         }
 
         private DateTime GetMax(DateInputSettings dateInputSettings)
         {
-            DateTime? temp = dateInputSettings.Max?.DateTimeValue;
             // No configured maximum means dates up to DateTime.MaxValue are allowed.
-            return temp.HasValue ? temp.GetValueOrDefault() : DateTime.MaxValue;
+            return dateInputSettings.Max?.DateTimeValue ?? DateTime.MaxValue;
         }
 
         private void TextFormatValueChanged(string value, InputActionParameter parameter)
