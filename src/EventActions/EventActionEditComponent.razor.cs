@@ -20,7 +20,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.EventActions
     public class EventActionEditComponent : PelvevanSolutionComponentBase
     {
         [Inject]
-        private IBusinessEntityEditService bees { get; set; }
+        private IBusinessEntityEditService businessEntityEs { get; set; }
 
         [Inject]
         private IUserService userService { get; set; }
@@ -217,7 +217,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.EventActions
             // A user created event has no source dropdown, so its source is the user controller's entity.
             if (EventAction.EventType == EventActionType.UserCreated)
             {
-                SelectedSource = bees.Get(Solution, userService._loggedInUser.GetUserControllerName());
+                SelectedSource = businessEntityEs.Get(Solution, userService._loggedInUser.GetUserControllerName());
             }
             // ActionList is rebuilt on every parameter set, so it always holds only the
             // EventAction entries of the current solution configuration.
@@ -280,7 +280,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.EventActions
             if (EventAction.EventType == EventActionType.UserCreated)
             {
                 // Set the SelectedSource to the entity of the user controller
-                SelectedSource = bees.Get(Solution, userService._loggedInUser.GetUserControllerName());
+                SelectedSource = businessEntityEs.Get(Solution, userService._loggedInUser.GetUserControllerName());
             }
             else
             {
