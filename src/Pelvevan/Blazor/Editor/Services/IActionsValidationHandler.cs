@@ -3,9 +3,9 @@ using Pelvevan.Models.Actions;
 namespace Pelvevan.Blazor.Editor.Services
 {
     /// <summary>
-    /// Marker interface with no members.
+    /// Its members stand in the partial files beside this one.
     /// </summary>
-    public interface IActionsValidationHandler
+    public partial interface IActionsValidationHandler
     {
     }
 }

@@ -4,7 +4,7 @@ using Pelvevan.Models.Actions;
 
 namespace Pelvevan.Blazor.Editor.Services;
 
-public interface IActionsValidationHandler
+public partial interface IActionsValidationHandler
 {
     /// <summary>
     /// Both lists are passed by ref; scannedMethodIds records visited methods so callers can share
