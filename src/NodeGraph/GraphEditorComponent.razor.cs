@@ -58,11 +58,6 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
         private CancellationTokenSource? cancellationTokenSource;
 
         /// <summary>
-        /// Handles subscribed sub-action handlers for event unsubscription.
-        /// </summary>
-        private ActionHandler? subscribedSubActionHandler;
-
-        /// <summary>
         /// Holds the debug handler created for the sub action that is being debugged.
         /// </summary>
         private ActionDebugHandler? subscribedSubActionDebugHandler;
@@ -532,7 +527,6 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.NodeGraph
             this.InitiateNodeGraphEditState();
 
             // Subscribe to breakpoint hit from the sub action handler
-            this.subscribedSubActionHandler = subActionHandler;
             this.subscribedSubActionHandlers.Add(subActionHandler);
             this.subscribedSubActionDebugHandler = this.ActionDebugHandler;
             subActionHandler.OnBreakpointHit += this.OnSubActionBreakpointHit;
