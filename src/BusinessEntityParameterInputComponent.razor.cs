@@ -76,10 +76,6 @@ public partial class BusinessEntityParameterInputComponent : PelvevanSolutionCom
                     {
                         Name = property.BaseEntityPropertyName
                     });
-                    // Each auto-added required parameter lowers the limit, so the add button stays
-                    // hidden while the count is below it.
-                    maxParameters --;
-
                 }
             }
         }

@@ -219,10 +219,14 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ConvertorActions
                 }
 
                 // For non-image outputs FileType becomes the enum name, for example "Pdf" or
-                // "Compress". Image outputs keep the FileType from the input.
+                // "Compress". Image outputs take the FileType from the input again.
                 if(ConvertorAction.OutputType != ConvertorOutputType.Image)
                 {
                     ConvertorAction.FileType = ConvertorAction.OutputType.ToString();
+                }
+                else
+                {
+                    ConvertorAction.FileType = ConvertorAction.GetAllIncomingVariables().FirstOrDefault(x => x.ID == ConvertorAction.VariableId)?.FileType;
                 }
 
                 StateHasChanged();

@@ -336,7 +336,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.InputActions
                     InputActionParameter.InputSettings = new InputTextSettings();
                 }
                 InputActionParameter.InputValue ??= "";
-                InputActionParameter.StringValue ??= "Hello";
+                InputActionParameter.StringValue ??= "";
                 
                    
 

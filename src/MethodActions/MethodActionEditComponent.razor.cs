@@ -354,6 +354,8 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.MethodActions
                 builder.OpenElement(84, "div");
                 builder.OpenComponent<SfDropDownList<CachingType, string>>(85);
                 builder.AddComponentParameter(86, "DataSource", Enum.GetNames(typeof(CachingType)).ToList());
+                builder.AddComponentParameter(87, "Value", MethodAction.CachingType);
+                builder.AddComponentParameter(88, "ValueChanged", EventCallback.Factory.Create<CachingType>(this, value => MethodAction.CachingType = value));
                 builder.CloseComponent();
                 builder.CloseElement();
                 builder.CloseElement();

@@ -193,11 +193,21 @@ public class DebuggerTests : EditorTestBase
         debugger.OnBreakpointHit += (action, position, ct) => debugger.StopAction();
 
         await debugger.RunDebug();
+        await debugger.StopAction(); // a second command on the same breakpoint is no error
 
         Assert.True(finished.Task.IsCompleted);
         Assert.False(debugger.ActionRunning);
         Assert.Equal("ComputeDiscount", debugger.DebuggingAction.Name);
         Assert.Empty(debugger.DebuggingAction.Action!.IncomingCascadedVariables); // the Return step never ran
+    }
+
+    [Fact]
+    public void The_property_viewer_lists_the_properties_and_shows_the_picked_one_with_its_values()
+    {
+        var properties = new BusinessEntityProperties { new BusinessEntityProperty { Name = "Email", Value = "ann@example.com" } };
+        var viewer = RenderInSolution<ActionDebug.DebugInfo.BusinessEntityViewer.BusinessEntityPropertyViewerComponent>(p => p.Add(x => x.Properties, properties));
+        viewer.Find(".hand").Click();
+        Assert.Contains("ann@example.com", viewer.Markup);
     }
 
     [Fact]

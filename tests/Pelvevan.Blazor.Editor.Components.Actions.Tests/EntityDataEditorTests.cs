@@ -15,9 +15,9 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.Tests;
 /// </summary>
 public class EntityDataEditorTests : EditorTestBase
 {
-    private IRenderedComponent<ActionEditPopupComponent> OpenPopup(IAction action)
+    private IRenderedComponent<ActionEditPopupComponent> OpenPopup(IAction action, IAction main = null)
     {
-        var state = new NodeGraphEditState(action, JSInterop.JSRuntime);
+        var state = new NodeGraphEditState(main ?? action, JSInterop.JSRuntime);
         var popup = RenderInSolution<ActionEditPopupComponent>(p => p
             .AddCascadingValue("NodeGraphEditorState", state)
             .Add(c => c.Action, action));
@@ -58,6 +58,7 @@ public class EntityDataEditorTests : EditorTestBase
 
         Assert.Equal(new[] { "Id", "Name" }, action.CreateParameters.Parameters.Select(p => p.Name));
         Assert.Equal("Ann", action.CreateParameters.Parameters[1].Value);
+        Assert.Single(popup.FindAll(".card-header button:has(.fa-plus)")); // Email and City can still be added
 
         var reopened = OpenPopup(action);
         Assert.Contains("Not Requierd", reopened.Markup);
@@ -142,6 +143,18 @@ public class EntityDataEditorTests : EditorTestBase
 
         Select(popup, "Orders").Change("Orders");
         Assert.Empty(action.WhereConstraints.Constraint);
+    }
+
+    [Fact]
+    public void Convertor_image_output_takes_the_file_type_of_its_input_again()
+    {
+        var action = new ConvertorAction { VariableId = "data", FileType = "json" };
+        var method = new MethodAction { Name = "Convert", Action = action };
+        method.RequiredIncomingVariablesMeta.Add(new ActionVariableMeta { ID = "data", Name = "Data", FileType = "json" });
+        var popup = OpenPopup(action, method);
+        Select(popup, "Compress").Change(OptionValue(Select(popup, "Compress"), "Compress"));
+        Select(popup, "Compress").Change(OptionValue(Select(popup, "Compress"), "Image"));
+        Assert.Equal("json", action.FileType);
     }
 
     [Fact]

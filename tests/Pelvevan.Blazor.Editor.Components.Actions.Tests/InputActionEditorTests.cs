@@ -52,6 +52,7 @@ public class InputActionEditorTests : EditorTestBase
         Assert.Equal(InputActionTypes.Integer, parameter.InputType);
         Assert.IsType<InputNumericSettings>(parameter.InputSettings);
         Assert.True(parameter.IsRequired);
+        Assert.Equal("", parameter.StringValue);
         Assert.Empty(popup.FindAll(".new-input-action"));
         Assert.Contains("Age", popup.Find("table.table-striped tbody").TextContent);
     }

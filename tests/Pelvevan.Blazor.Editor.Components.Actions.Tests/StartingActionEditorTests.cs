@@ -75,6 +75,8 @@ public class StartingActionEditorTests : EditorTestBase
             case MethodAction method:
                 popup.Find("input[role=switch]").Change(true);
                 Assert.True(method.EnableCache);
+                Pick(popup.FindAll("select.e-dropdownlist").First(s => s.QuerySelectorAll("option").Any(o => o.TextContent == "Memory")), "Memory");
+                Assert.Equal(CachingType.Memory, method.CachingType);
                 popup.FindAll("button").First(b => b.InnerHtml.Contains("fa-plus")).Click();
                 Assert.Equal(2, method.RequiredIncomingVariablesMeta.Count);
                 break;

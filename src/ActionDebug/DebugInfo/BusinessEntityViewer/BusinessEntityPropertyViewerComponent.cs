@@ -33,6 +33,7 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo.Busine
                 builder.OpenComponent<BusinessEntityItemViewerComponent>(2);
                 builder.AddComponentParameter(3, "DisplayText", property.Name);
                 builder.AddComponentParameter(4, "OnWalkThoroughClicked", EventCallback.Factory.Create<string>(this, name => WalkThorough(name)));
+                builder.AddComponentParameter(12, "BusinessEntityViewModel", new BusinessEntityTreeViewModel { PropertyName = property.Name, IsSelected = property == SelectedProperty });
                 builder.CloseComponent();
             }
 
@@ -47,6 +48,8 @@ namespace Pelvevan.Blazor.Editor.Components.Actions.ActionDebug.DebugInfo.Busine
                 {
                     builder.OpenComponent<BusinessEntityItemViewerComponent>(9);
                     builder.AddComponentParameter(10, "DisplayText", column);
+                    // Each column names a member of the selected property, shown as a leaf with its value.
+                    builder.AddComponentParameter(11, "BusinessEntityViewModel", new BusinessEntityTreeViewModel { PropertyName = column, IsPrimitiveDataType = true, Value = typeof(BusinessEntityProperty).GetProperty(column).GetValue(SelectedProperty) });
                     builder.CloseComponent();
                 }
                 builder.CloseElement();

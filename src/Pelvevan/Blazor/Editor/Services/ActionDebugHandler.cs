@@ -319,9 +319,7 @@ namespace Pelvevan.Blazor.Editor.Services
             BreakPointActive = false;
             OnDebugStatusChange?.Invoke();
             OnBreakpointContinue?.Invoke(DebuggingAction);
-            // SetResult throws if the source has already been resolved, so a second resume command
-            // on the same breakpoint fails.
-            TaskCompletionSource?.SetResult(BreakpointResult.Continue);
+            TaskCompletionSource?.TrySetResult(BreakpointResult.Continue);
         }
 
         public async Task NextStep()
@@ -329,7 +327,7 @@ namespace Pelvevan.Blazor.Editor.Services
             BreakPointActive = false;
             OnDebugStatusChange?.Invoke();
             OnBreakpointContinue?.Invoke(DebuggingAction);
-            TaskCompletionSource?.SetResult(BreakpointResult.ToNextStep);
+            TaskCompletionSource?.TrySetResult(BreakpointResult.ToNextStep);
         }
 
         public async Task StepInto()
@@ -337,7 +335,7 @@ namespace Pelvevan.Blazor.Editor.Services
             BreakPointActive = false;
             OnDebugStatusChange?.Invoke();
             OnBreakpointContinue?.Invoke(DebuggingAction);
-            TaskCompletionSource?.SetResult(BreakpointResult.StepInto);
+            TaskCompletionSource?.TrySetResult(BreakpointResult.StepInto);
         }
 
         public async Task StepOut()
@@ -345,7 +343,7 @@ namespace Pelvevan.Blazor.Editor.Services
             BreakPointActive = false;
             OnDebugStatusChange?.Invoke();
             OnBreakpointContinue?.Invoke(DebuggingAction);
-            TaskCompletionSource?.SetResult(BreakpointResult.StepOut);
+            TaskCompletionSource?.TrySetResult(BreakpointResult.StepOut);
         }
 
         public async Task NextAction()
@@ -353,7 +351,7 @@ namespace Pelvevan.Blazor.Editor.Services
             BreakPointActive = false;
             OnDebugStatusChange?.Invoke();
             OnBreakpointContinue?.Invoke(DebuggingAction);
-            TaskCompletionSource?.SetResult(BreakpointResult.MoveToNextAction);
+            TaskCompletionSource?.TrySetResult(BreakpointResult.MoveToNextAction);
         }
 
         /// <summary>
@@ -366,7 +364,7 @@ namespace Pelvevan.Blazor.Editor.Services
             ActionRunning = false;
             OnDebugStatusChange?.Invoke();
             OnBreakpointContinue?.Invoke(DebuggingAction);
-            TaskCompletionSource?.SetResult(BreakpointResult.Cancel);
+            TaskCompletionSource?.TrySetResult(BreakpointResult.Cancel);
         }
 
         public async Task StartDebug()
